@@ -73,7 +73,7 @@ public class DragTackingManager
         _currentEnter = null;
         var t = eventData.pointerPress.GetComponent<CarGridItemView>();
         // Only a parked car can be dragged; cars in other states are handled by OnPointerClick.
-        if (t && t.HasCar && t.Car.CarState == eCarState.Parking)
+        if (t && t.HasCar && t.Car.CarState == eCarState.Standby)
         {
             _isTouchDown = true;
             _touchId = eventData.pointerId;
@@ -137,7 +137,7 @@ public class DragTackingManager
                             // Both must be parked and below LastCarLevel; with LastCarLevel 10,
                             // two Normal level-3 cars merge, while two level-10 cars fail here and
                             // are swapped below.
-                            if (itemView.Car.CarState == eCarState.Parking && t.Car.CarState == eCarState.Parking
+                            if (itemView.Car.CarState == eCarState.Standby && t.Car.CarState == eCarState.Standby
                                 && itemView.Car.Level < Main.Instance.GamePlayer.LastCarLevel
                                 && t.Car.Level < Main.Instance.GamePlayer.LastCarLevel)
                             {
@@ -223,7 +223,7 @@ public class DragTackingManager
                         // When no merge applies, a parked target swaps places with the dragged
                         // car; a target in any other state refuses the drop and the car flies
                         // back.
-                        if (itemView.Car.CarState == eCarState.Parking)
+                        if (itemView.Car.CarState == eCarState.Standby)
                         {
                             Main.Instance.GamePlayer.SwitchCar(t.Car, itemView.Car);
                             t.RefreshStateByCarState();
@@ -317,7 +317,7 @@ public class DragTackingManager
     {
         var t = eventData.pointerPress.GetComponent<CarGridItemView>();
         // Clicks act only on non-parked cars; parked ones are moved by dragging.
-        if (t && t.HasCar && t.Car.CarState != eCarState.Parking)
+        if (t && t.HasCar && t.Car.CarState != eCarState.Standby)
         {
             if (t.Car.CarState == eCarState.Racing)
             {

@@ -105,7 +105,7 @@ public class GiftManager:MonoBehaviour
         if ( placeId > -1 )
         {
             Car tempCar = new Car( Main.Instance.ConfigMgr.GetConfig<CarLevelInfo>().GetCarDataByLevel( level ) );
-            tempCar.CarState = isShopGift ? eCarState.ShopGift : eCarState.Gift;
+            tempCar.CarState = isShopGift ? eCarState.ShopPak : eCarState.Package;
             string giftPrefabPath = isShopGift ? "Objects/Gifts/AirdropGiftboxShop/AirdropGiftbox" : "Objects/Gifts/AirdropGiftbox/AirdropGiftbox";
             if ( Main.Instance.GamePlayer.CarMgr.AddNewCar( tempCar, placeId ) )
             {

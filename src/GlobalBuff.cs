@@ -8,7 +8,6 @@
  */
 using System;
 using System.Runtime.Serialization.Formatters.Binary;
-using Assets.Scripts.Data;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using Framework;
-using AorBaseUtility;
 using UnityEngine;
 public class GlobalRushBuff : GlobalBuffComponent
 {

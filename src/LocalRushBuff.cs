@@ -1,5 +1,4 @@
 using Framework;
-using AorBaseUtility;
 using UnityEngine;
 
 public class LocalRushBuff : BuffComponent

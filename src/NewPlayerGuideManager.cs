@@ -301,7 +301,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
 
     private void FourthStepCheck() {
         if (_isCreat) {
-            if ((int)Main.Instance.GamePlayer.CarMgr.AllCars[0].CarState == (int)CarBaseModel.eCarState.CS_Leave) {
+            if (Main.Instance.GamePlayer.CarMgr.AllCars[0].CarState == eCarState.Standby) {
                 GameObject obj = _novHandCache;
                 Destroy(obj);
                 _novHandCache = null;

@@ -7,8 +7,6 @@
  * "atlas@sprite" paths, loads a whole atlas on its first request and answers later requests from
  * memory.
  */
-using AorFramework.AorUI.UI;
-using AorFramework.AorUI.UI.Animation;
 using DG.Tweening;
 using Framework;
 using System;

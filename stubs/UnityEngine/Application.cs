@@ -1,0 +1,34 @@
+// Stand-in for the Unity engine: Application.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Application
+	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		public static event LogCallback logMessageReceived;
+
+		public static bool isPlaying => true;
+		public static bool isEditor => false;
+		public static string persistentDataPath { get; set; } = DefaultDataPath();
+
+		static string DefaultDataPath()
+		{
+			string env = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+			if (!string.IsNullOrEmpty(env)) return env;
+			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CarMergeGame");
+		}
+
+		internal static void RaiseLog(string condition, string stackTrace, LogType type)
+		{
+			var handlers = logMessageReceived;
+			if (handlers == null) return;
+			foreach (LogCallback h in handlers.GetInvocationList())
+			{
+				try { h(condition, stackTrace, type); }
+				catch (Exception e) { Console.Error.WriteLine(e); }
+			}
+		}
+	}
+}
