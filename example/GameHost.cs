@@ -51,6 +51,9 @@ namespace Example
 
             var carGroup = CreateChild("CarGroup", mainCanvas.transform).AddComponent<CarGroupView>();
             var loop = CreateChild("CarLoopPath", mainCanvas.transform).AddComponent<GEVLoopPath>();
+            // The track's loop as the scene lays it out (canvas units), starting at the finish.
+            loop.m_Waypoints = new[] { new Vector3(0, 200, 0), new Vector3(400, 200, 0), new Vector3(400, 800, 0),
+                new Vector3(-400, 800, 0), new Vector3(-400, 200, 0) };
             Transform effectLayer = CreateChild("EffectLayer", mainCanvas.transform).transform;
 
             var dialogRoot = CreateChild("DialogRoot", topCanvas.transform);

@@ -11,7 +11,14 @@ namespace UnityEngine
 
 		public static bool isPlaying => true;
 		public static bool isEditor => false;
-		public static string persistentDataPath { get; set; } = DefaultDataPath();
+		static string _persistentDataPath = DefaultDataPath();
+
+		// As in Unity, the folder exists whenever the game asks for it.
+		public static string persistentDataPath
+		{
+			get { Directory.CreateDirectory(_persistentDataPath); return _persistentDataPath; }
+			set { _persistentDataPath = value; }
+		}
 
 		static string DefaultDataPath()
 		{
