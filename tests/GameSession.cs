@@ -24,6 +24,12 @@ namespace Tests
 
         private readonly Context _context = new Context();
 
+        public const string Buy = "tap MainCanvas/GamingUI/ShopGroup/QuickBuyBtn";
+        public const string Track = "MainCanvas/GamingUI/RaceTrack";
+
+        /// <summary>The path of parking slot i: slots 0 to 9 two to a column, from 10 one to a column.</summary>
+        public static string Slot(int i) => "MainCanvas/GamingUI/CarGrid/Grid/Column" + (i < 10 ? i / 2 : i - 10) + "/Btn" + i;
+
         public string SaveFolder { get; }
         public dynamic Host { get; }
         public dynamic Main => Host.Main;

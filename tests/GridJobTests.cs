@@ -3,16 +3,13 @@ using System;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.GameSession;
 
 namespace Tests
 {
     public class GridJobTests
     {
-        private const string Buy = "tap MainCanvas/GamingUI/ShopGroup/QuickBuyBtn";
-        private const string Track = "MainCanvas/GamingUI/RaceTrack";
         private const string Trash = "MainCanvas/GamingUI/TrashBtn";
-
-        private static string Slot(int i) => "MainCanvas/GamingUI/CarGrid/Grid/Column" + i / 2 + "/Btn" + i;
 
         private static string Drag(int from, string to) => "drag " + Slot(from) + " " + to;
 

@@ -6,12 +6,12 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.GameSession;
 
 namespace Tests
 {
     public class OutOfGameJobTests
     {
-        const string Grid = "MainCanvas/GamingUI/CarGrid/Grid/Column0/";
         const string Set = "TopCanvas/DialogRoot/SettingWindow/Content/Scroll View/Viewport/Content/";
 
         static Type Type(GameSession g, string name, bool engine = false) =>
@@ -86,26 +86,26 @@ namespace Tests
                 folder = game.SaveFolder;
                 dynamic guide = Static(game, "NewPlayerGuideManager", "Instance");
                 game.Run("wait 1");
-                Assert.Equal(Pos(game, "MainCanvas/GamingUI/ShopGroup/QuickBuyBtn"), Pos(game, Hand));
+                Assert.Equal(Pos(game, Buy.Substring(4)), Pos(game, Hand));
                 Assert.Equal("(-99.0, -557.0)", Focus(game));
-                game.Run("tap MainCanvas/GamingUI/ShopGroup/QuickBuyBtn", "wait 1", "tap MainCanvas/GamingUI/ShopGroup/QuickBuyBtn", "wait 1");
+                game.Run(Buy, "wait 1", Buy, "wait 1");
                 Assert.Equal(2, (int)guide.NewPlayerStep);
-                Assert.Equal(Pos(game, Grid + "Btn1"), Pos(game, Hand));
+                Assert.Equal(Pos(game, Slot(1)), Pos(game, Hand));
                 Assert.Equal("(5.0, 448.0)", Focus(game));
-                game.Run("drag " + Grid + "Btn0 " + Grid + "Btn1", "wait 3", "tap TopCanvas/DialogRoot/NewCarShow/closeButton", "wait 2");
+                game.Run("drag " + Slot(0) + " " + Slot(1), "wait 3", "tap TopCanvas/DialogRoot/NewCarShow/closeButton", "wait 2");
                 Assert.Equal(3, (int)guide.NewPlayerStep);
                 Assert.Equal(2, (int)game.Player.CarMgr.AllCars[0].Level);
-                Assert.Equal(Pos(game, Grid + "Btn0"), Pos(game, Hand));
+                Assert.Equal(Pos(game, Slot(0)), Pos(game, Hand));
                 Assert.Equal("(-466.0, -133.0)", Focus(game));
                 Assert.DoesNotContain("car_02", game.Show().Split("Btn1")[1].Split("Btn2")[0]);
-                game.Run("drag " + Grid + "Btn0 MainCanvas/GamingUI/RaceTrack", "wait 1");
+                game.Run("drag " + Slot(0) + " " + Track, "wait 1");
                 Assert.Equal(4, (int)guide.NewPlayerStep);
                 Assert.Null(Find(game, Hand));
                 game.Run("wait 6");
-                Assert.Equal(Pos(game, Grid + "Btn0"), Pos(game, Hand));
+                Assert.Equal(Pos(game, Slot(0)), Pos(game, Hand));
                 Assert.Equal("(-145.0, 435.0)", Focus(game));
                 Assert.False((bool)Static(game, "GiftManager", "HasInstance"));
-                game.Run("tap " + Grid + "Btn0", "wait 1");
+                game.Run("tap " + Slot(0), "wait 1");
                 Assert.False((bool)Static(game, "NewPlayerGuideManager", "HasInstance"));
                 Assert.True((bool)Static(game, "GiftManager", "HasInstance"));
                 Assert.DoesNotContain("NewGuideView", game.Show());
@@ -126,7 +126,7 @@ namespace Tests
             using (var game = new GameSession(null, 1, "NewPlayerGuide=false"))
             {
                 folder = game.SaveFolder;
-                game.Run("tap MainCanvas/GamingUI/ShopGroup/QuickBuyBtn", "wait 1", "drag " + Grid + "Btn0 MainCanvas/GamingUI/RaceTrack", "wait 1");
+                game.Run(Buy, "wait 1", "drag " + Slot(0) + " " + Track, "wait 1");
             }
             Backdate(folder);
             using (var game = new GameSession(folder, 1, "UseSDK=true"))
@@ -157,8 +157,8 @@ namespace Tests
                 Assert.Equal(asked + 1, logs.Count(l => l.StartsWith("* SDK.RequestAd")));
                 Assert.Null(Find(game, "TopCanvas/Shop"));
 
-                game.Run("wait 300", "tap " + Grid + "Btn1", "wait 3", "tap MainCanvas/GamingUI/ShopGroup/ShopMenuBtn", "wait 0.5",
-                    "drag " + Grid + "Btn1 MainCanvas/GamingUI/TrashBtn");
+                game.Run("wait 300", "tap " + Slot(1), "wait 3", "tap MainCanvas/GamingUI/ShopGroup/ShopMenuBtn", "wait 0.5",
+                    "drag " + Slot(1) + " MainCanvas/GamingUI/TrashBtn");
                 game.Run("tap TopCanvas/Shop/Content/Scroll View/Viewport/Content/ShopItem/FreeBtn");
                 Assert.Equal(0, Cars(game, 3));
                 game.Run("wait 0.2");

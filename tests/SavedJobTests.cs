@@ -1,19 +1,20 @@
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.GameSession;
 
 namespace Tests
 {
     public class SavedJobTests
     {
-        const string Grid = "MainCanvas/GamingUI/CarGrid/Grid/", Collect = "TopCanvas/DialogRoot/CollectNotifyView";
+        const string Collect = "TopCanvas/DialogRoot/CollectNotifyView";
 
         // Buys `cars` cars and sends the one in slot 0 to the track.
         static void Race(GameSession g, int cars = 1)
         {
             g.Run("wait 1");
-            for (int i = 0; i < cars; i++) g.Run("tap MainCanvas/GamingUI/ShopGroup/QuickBuyBtn");
-            g.Run("wait 1", "drag " + Grid + "Column0/Btn0 MainCanvas/GamingUI/RaceTrack", "wait 1");
+            for (int i = 0; i < cars; i++) g.Run(Buy);
+            g.Run("wait 1", "drag " + Slot(0) + " " + Track, "wait 1");
         }
 
         static bool Bgm(GameSession g, string path)
@@ -46,7 +47,7 @@ namespace Tests
                     "tap TopCanvas/DialogRoot/SettingWindow/Content/Scroll View/Viewport/Content/MusicSet/Off1",
                     "tap TopCanvas/DialogRoot/SettingWindow/Content/CloseBtn");
                 Race(game, 4);
-                game.Run("drag " + Grid + "Column1/Btn2 " + Grid + "Column1/Btn3", "wait 3", "tap MainCanvas/CarGroup/car", "quit");
+                game.Run("drag " + Slot(2) + " " + Slot(3), "wait 3", "tap MainCanvas/CarGroup/car", "quit");
                 money = (long)game.Player.Money;
                 Assert.Equal(0, (int)game.Host.ErrorCount);
             }
@@ -156,7 +157,7 @@ namespace Tests
             using (var game = new GameSession(null, 11, "NewPlayerGuide=false"))
             {
                 folder = game.SaveFolder;
-                game.Run("wait 1", "tap MainCanvas/GamingUI/ShopGroup/QuickBuyBtn", "quit");
+                game.Run("wait 1", Buy, "quit");
             }
             // Level 3 has the six slots that universal boxes need; seed 11 drops one first.
             EditSave(Path.Combine(folder, "player.json"), "experience", "12");
@@ -164,13 +165,13 @@ namespace Tests
             {
                 Assert.DoesNotContain("egg01", game.Run("wait 9", "show"));
                 Assert.Contains("Btn1\n            IconRect\n              CarIcon\n              Text\n            state\n            PackageState [egg01]", game.Run("wait 26", "show"));
-                Assert.Contains("CarIcon [carrierdisplay_scene01_lv-1]", game.Run("tap " + Grid + "Column0/Btn1", "wait 3", "show"));
+                Assert.Contains("CarIcon [carrierdisplay_scene01_lv-1]", game.Run("tap " + Slot(1), "wait 3", "show"));
                 Assert.Contains("Btn2\n            IconRect\n              CarIcon\n              Text\n            state\n            PackageState [egg01]", game.Run("wait 50", "show"));
-                game.Run("tap " + Grid + "Column1/Btn2", "wait 3");
+                game.Run("tap " + Slot(2), "wait 3");
                 dynamic cars = game.Player.CarMgr.AllCars;
                 Assert.Equal("Standby", cars[2].CarState.ToString());
                 Assert.Equal(1, (int)cars[2].Level);
-                game.Run("drag " + Grid + "Column0/Btn1 " + Grid + "Column1/Btn2", "wait 3");
+                game.Run("drag " + Slot(1) + " " + Slot(2), "wait 3");
                 Assert.Null(cars[1]);
                 Assert.Equal("Normal", cars[2].InfoType.ToString());
                 Assert.InRange((int)cars[2].Level, 1, 2);
@@ -183,8 +184,8 @@ namespace Tests
         {
             using (var game = new GameSession(null, 1, "NewPlayerGuide=false"))
             {
-                game.Run("wait 1", "tap MainCanvas/GamingUI/ShopGroup/QuickBuyBtn", "tap MainCanvas/GamingUI/ShopGroup/QuickBuyBtn",
-                    "wait 1", "drag " + Grid + "Column0/Btn0 " + Grid + "Column0/Btn1", "wait 3");
+                game.Run("wait 1", Buy, Buy,
+                    "wait 1", "drag " + Slot(0) + " " + Slot(1), "wait 3");
                 Assert.Equal(2, (int)game.Player.MaxCarLevel);
                 Assert.DoesNotContain("AirdropContent", game.Run("wait 15", "show"));
                 string screen = "";

@@ -2,14 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static Tests.GameSession;
 
 namespace Tests
 {
     public class TrackJobTests
     {
-        const string Track = "MainCanvas/GamingUI/RaceTrack", Buy = "tap MainCanvas/GamingUI/ShopGroup/QuickBuyBtn";
 
-        static string Slot(int i) => $"MainCanvas/GamingUI/CarGrid/Grid/Column{(i < 10 ? i / 2 : i - 10)}/Btn{i}";
 
         static string Race(int i) => $"drag {Slot(i)} {Track}";
 

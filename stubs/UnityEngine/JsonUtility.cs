@@ -49,7 +49,21 @@ namespace UnityEngine
 					if (Cloner.IsSerialized(f) && !typeof(Object).IsAssignableFrom(f.FieldType)) yield return f;
 		}
 
-		static Type ElementType(Type t) => t.IsArray ? t.GetElementType()
+		/// <summary>An array or List of the given type holding the items.</summary>
+		internal static object Collection(Type t, Type et, List<object> items)
+		{
+			if (t.IsArray)
+			{
+				var arr = Array.CreateInstance(et, items.Count);
+				for (int i = 0; i < items.Count; i++) arr.SetValue(items[i], i);
+				return arr;
+			}
+			var list = (IList)Activator.CreateInstance(t);
+			foreach (var item in items) list.Add(item);
+			return list;
+		}
+
+		internal static Type ElementType(Type t) => t.IsArray ? t.GetElementType()
 			: t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
 
 		static void WriteValue(Utf8JsonWriter w, object v, Type t)
@@ -99,15 +113,7 @@ namespace UnityEngine
 				var items = new List<object>();
 				if (e.ValueKind == JsonValueKind.Array)
 					foreach (var item in e.EnumerateArray()) items.Add(ReadValue(item, et, null));
-				if (t.IsArray)
-				{
-					var arr = Array.CreateInstance(et, items.Count);
-					for (int i = 0; i < items.Count; i++) arr.SetValue(items[i], i);
-					return arr;
-				}
-				var list = (IList)Activator.CreateInstance(t);
-				foreach (var item in items) list.Add(item);
-				return list;
+				return Collection(t, et, items);
 			}
 			object obj = current ?? Activator.CreateInstance(t, true);
 			if (e.ValueKind != JsonValueKind.Object) return obj;

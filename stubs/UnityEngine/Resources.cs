@@ -136,20 +136,11 @@ namespace UnityEngine
 		// value is a Resources path, anything else is read as JsonUtility reads it.
 		static object ReadMember(JsonElement value, Type type, object current, GameObject root)
 		{
-			Type et = type.IsArray ? type.GetElementType()
-				: type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+			Type et = JsonUtility.ElementType(type);
 			if (et != null && typeof(Object).IsAssignableFrom(et))
 			{
 				var items = value.EnumerateArray().Select(v => ReadMember(v, et, null, root)).ToList();
-				if (type.IsArray)
-				{
-					var arr = Array.CreateInstance(et, items.Count);
-					for (int i = 0; i < items.Count; i++) arr.SetValue(items[i], i);
-					return arr;
-				}
-				var list = (IList)Activator.CreateInstance(type);
-				foreach (var item in items) list.Add(item);
-				return list;
+				return JsonUtility.Collection(type, et, items);
 			}
 			if (!typeof(Object).IsAssignableFrom(type)) return JsonUtility.ReadValue(value, type, current);
 			if (value.ValueKind != JsonValueKind.String) return null;
