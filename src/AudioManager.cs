@@ -11,7 +11,6 @@ public class AudioManager : MonoBehaviour
 {
     private static AudioManager _instance;
 
-    private readonly Dictionary<string, AudioClip> _clips = new Dictionary<string, AudioClip>();
     private readonly Dictionary<AudioSource, string> _bgmSources = new Dictionary<AudioSource, string>();
     private readonly Dictionary<AudioSource, string> _acSources = new Dictionary<AudioSource, string>();
     private bool _muteBGM;
@@ -84,19 +83,7 @@ public class AudioManager : MonoBehaviour
 
     public void PlayBGM(string path)
     {
-        AudioClip clip = getClip(path);
-        if (!clip)
-        {
-            return;
-        }
-        AudioSource source = getFreeSource(_bgmSources);
-        _bgmSources[source] = path;
-        source.clip = clip;
-        source.loop = true;
-        source.volume = 1f;
-        source.pitch = 1f;
-        source.mute = _muteBGM;
-        source.Play();
+        play(_bgmSources, path, true, 1f, 1f, _muteBGM);
     }
 
     public bool IsBGMPlaying(string path)
@@ -121,19 +108,7 @@ public class AudioManager : MonoBehaviour
 
     public void Play(string path, float volume, float pitch)
     {
-        AudioClip clip = getClip(path);
-        if (!clip)
-        {
-            return;
-        }
-        AudioSource source = getFreeSource(_acSources);
-        _acSources[source] = path;
-        source.clip = clip;
-        source.loop = false;
-        source.volume = volume;
-        source.pitch = pitch;
-        source.mute = _muteAC;
-        source.Play();
+        play(_acSources, path, false, volume, pitch, _muteAC);
     }
 
     public void Stop(string path)
@@ -156,24 +131,24 @@ public class AudioManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A path with no clip (or none at all) gives null, so nothing is played.
+    /// Plays the clip at path on a free source of the given set; a path with no clip (or none at
+    /// all) plays nothing.
     /// </summary>
-    AudioClip getClip(string path)
+    void play(Dictionary<AudioSource, string> sources, string path, bool loop, float volume, float pitch, bool mute)
     {
-        if (string.IsNullOrEmpty(path))
+        AudioClip clip = string.IsNullOrEmpty(path) ? null : Resources.Load<AudioClip>(path);
+        if (!clip)
         {
-            return null;
+            return;
         }
-        AudioClip clip;
-        if (!_clips.TryGetValue(path, out clip) || !clip)
-        {
-            clip = Resources.Load<AudioClip>(path);
-            if (clip)
-            {
-                _clips[path] = clip;
-            }
-        }
-        return clip;
+        AudioSource source = getFreeSource(sources);
+        sources[source] = path;
+        source.clip = clip;
+        source.loop = loop;
+        source.volume = volume;
+        source.pitch = pitch;
+        source.mute = mute;
+        source.Play();
     }
 
     AudioSource getFreeSource(Dictionary<AudioSource, string> sources)
