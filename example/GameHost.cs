@@ -133,7 +133,7 @@ namespace Example
             {
                 case "tap":
                     string path = line.Trim().Substring(3).Trim();
-                    GameObject target = GameObject.Find(path);
+                    GameObject target = Find(path);
                     if (target) PointerInput.Tap(target);
                     return target ? "" : "no object " + path + "\n";
                 case "drag":
@@ -161,7 +161,37 @@ namespace Example
 
         private static GameObject Need(string[] words, int index)
         {
-            return words.Length > index ? GameObject.Find(words[index]) : null;
+            return words.Length > index ? Find(words[index]) : null;
+        }
+
+        /// <summary>GameObject.Find, where a part "name#n" is the n-th active child of that name under its parent, from 1.</summary>
+        private static GameObject Find(string path)
+        {
+            string[] parts = path.Split('/');
+            int first = Array.FindIndex(parts, p => p.Contains('#'));
+            if (first < 0)
+            {
+                return GameObject.Find(path);
+            }
+            string upToFirst = string.Join("/", parts, 0, first + 1);
+            GameObject found = GameObject.Find(upToFirst.Substring(0, upToFirst.LastIndexOf('#')));
+            Transform t = found ? found.transform.parent : null;
+            for (int i = first; i < parts.Length && t; i++)
+            {
+                string[] nameAndNumber = parts[i].Split('#');
+                int n = nameAndNumber.Length > 1 ? int.Parse(nameAndNumber[1]) : 1;
+                Transform parent = t;
+                t = null;
+                for (int c = 0; c < parent.childCount && !t; c++)
+                {
+                    Transform child = parent.GetChild(c);
+                    if (child.name == nameAndNumber[0] && child.gameObject.activeSelf && --n == 0)
+                    {
+                        t = child;
+                    }
+                }
+            }
+            return t ? t.gameObject : null;
         }
 
         public void Wait(float seconds)

@@ -24,7 +24,7 @@ public class CommonFunction
 
     public void ImageChangeSprite(string spriteName, Image img)
     {
-        // Default for any language tag without its own case; EN and ZH also use this atlas.
+        // Default for any language tag without its own case; EN also uses this atlas.
         string path = "Textures/language00";
         switch (Main.Instance.GamePlayer.LanguageTag)
         {
@@ -32,7 +32,7 @@ public class CommonFunction
                 path = "Textures/language00";
                 break;
             case Player.LanguageTagEnum.ZH:
-                path = "Textures/language00";
+                path = "Textures/language01";
                 break;
             case Player.LanguageTagEnum.ESP:
                 path = "Textures/language02";

@@ -275,7 +275,7 @@ public class Main : MonoBehaviour
 		    #if UNITY_ANDROID
 			platform = SDKManager.SDKPlatformEnum.Android;
 			#elif UNITY_IOS
-			platform = SDKManager.SDKPlatformEnum.Ios;
+			platform = SDKManager.SDKPlatformEnum.IOS;
 			#endif
 			SDKManager.CreateInstance(null, platform);
             DelayActionManager.Instance.AddDelayAction(new DelayBySeconds(5, () => {

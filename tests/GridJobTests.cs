@@ -47,21 +47,24 @@ namespace Tests
         }
 
         [Fact]
-        public void ShopWindowListsTheCarsBuysAndCloses()
+        public void ShopWindowListsTheCarsBuysTheSecondOnceUnlockedAndCloses()
         {
             const string content = "TopCanvas/Shop/Content/";
-            using (var game = NewGame())
+            string folder = Directory.CreateTempSubdirectory("game-test").FullName;
+            File.WriteAllText(Path.Combine(folder, "player.json"), "{\"PlayerSaveDatas\":[{\"lastQuitTime\":"
+                + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ",\"newGuideStep\":-1,\"money\":1000,\"maxCarLevel\":6,\"cars\":[]}]}");
+            using (var game = new GameSession(folder, 1, "NewPlayerGuide=false"))
             {
                 string screen = game.Run("wait 1", "tap MainCanvas/GamingUI/ShopGroup/ShopMenuBtn", "wait 1", "show");
                 Assert.Equal(30, Count(screen, "ShopItem"));
-                Assert.Contains("Label \"200\"", screen);
-                Assert.Equal(29, Count(screen, "BuyBtn (off)"));
-                Assert.Contains("UnlockLevelTex \"6\"", screen);
-                screen = game.Run("tap " + content + "Scroll View/Viewport/Content/ShopItem/BuyBtn", "wait 1.5", "show");
-                Assert.Equal(1, Level(game, 0));
-                Assert.Equal(800, (long)game.Player.Money);
-                Assert.Contains("MoneyNum \"800\"", screen);
-                Assert.Contains("Label \"214\"", screen);
+                Assert.Contains("Label \"370\"", screen);
+                Assert.Equal(28, Count(screen, "BuyBtn (off)"));
+                Assert.Contains("UnlockLevelTex \"7\"", screen);
+                screen = game.Run("tap " + content + "Scroll View/Viewport/Content/ShopItem#2/BuyBtn", "wait 1.5", "show");
+                Assert.Equal(2, Level(game, 0));
+                Assert.Equal(630, (long)game.Player.Money);
+                Assert.Contains("MoneyNum \"630\"", screen);
+                Assert.Contains("Label \"434\"", screen);
                 screen = game.Run("tap " + content + "CloseBtn", "wait 1", "show");
                 Assert.DoesNotContain("ShopItem", screen);
                 Assert.Equal(0, (int)game.Host.ErrorCount);
@@ -143,6 +146,7 @@ namespace Tests
                 Assert.Equal(2, Count(screen, "StarArrowBtn (off)"));
                 Assert.Contains("Text \"4/SEC\"", screen);
                 Assert.Equal(2, Count(screen, "CarImage [racingcar_01]"));
+                Assert.Equal(2, Count(screen, "state [racing]")); // on the racing cars' slots, not the parked one's
                 Assert.Contains("Img [no-place-on-the-track]", screen);
                 Assert.Equal(2, (int)game.Player.RacingCarNum);
                 Assert.Equal(358, (long)game.Player.Money);

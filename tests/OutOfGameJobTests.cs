@@ -63,6 +63,9 @@ namespace Tests
                 Assert.Equal(0, (int)game.Player.LanguageTag);
                 game.Run("tap " + Set + "Language/Dropdown", "tap " + Set + "Language/Dropdown/Dropdown List/Item 1", "wait 0.5");
                 Assert.Equal(1, (int)game.Player.LanguageTag);
+                object chinese = Type(game, "UnityEngine.Resources", true).GetMethod("Load", 0, new[] { typeof(string) })
+                    .Invoke(null, new object[] { "Textures/language01/music" });
+                Assert.Same(chinese, Find(game, Set + "MusicSet/Name").GetComponent(Type(game, "UnityEngine.UI.Image", true)).sprite);
                 game.Run("tap TopCanvas/DialogRoot/SettingWindow/Content/CloseBtn", "wait 1");
                 Assert.DoesNotContain("SettingWindow", game.Show());
                 Assert.Equal(0, (int)game.Host.ErrorCount);

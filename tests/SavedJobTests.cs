@@ -130,7 +130,12 @@ namespace Tests
                 folder = game.SaveFolder;
                 Race(game);
                 float speed = (float)game.Player.CarMgr.AllCars[0].CarSpeed;
-                game.Run("tap MainCanvas/GamingUI/SpeedUpBtn/SpeedUpBtn", "wait 5");
+                game.Run("tap MainCanvas/GamingUI/SpeedUpBtn/SpeedUpBtn", "wait 0.1");
+                dynamic banner = game.Main.TopCanvas.transform.Find("DoubleSpeedView");
+                Assert.NotEqual("(0.0, 0.0, 0.0)", banner.position.ToString());
+                game.Run("wait 1");
+                Assert.Equal("(0.0, 0.0, 0.0)", banner.position.ToString()); // slid in to its target
+                game.Run("wait 3.9");
                 Assert.Equal(2 * speed, (float)game.Player.CarMgr.AllCars[0].CarSpeed);
                 Assert.Contains("SpeedTime \"0:40\"", game.Show());
                 Assert.True(Bgm(game, "Audio/rush"));
@@ -166,6 +171,11 @@ namespace Tests
                 Assert.DoesNotContain("egg01", game.Run("wait 9", "show"));
                 Assert.Contains("Btn1\n            IconRect\n              CarIcon\n              Text\n            state\n            PackageState [egg01]", game.Run("wait 26", "show"));
                 Assert.Contains("CarIcon [carrierdisplay_scene01_lv-1]", game.Run("tap " + Slot(1), "wait 3", "show"));
+                dynamic glow = game.Main.EffectLayer.Find("superidle");
+                float turn = glow.eulerAngles.z, size = glow.localScale.x;
+                game.Run("wait 0.04");
+                Assert.NotEqual(turn, (float)glow.eulerAngles.z);
+                Assert.NotEqual(size, (float)glow.localScale.x);
                 Assert.Contains("Btn2\n            IconRect\n              CarIcon\n              Text\n            state\n            PackageState [egg01]", game.Run("wait 50", "show"));
                 game.Run("tap " + Slot(2), "wait 3");
                 dynamic cars = game.Player.CarMgr.AllCars;

@@ -7,7 +7,8 @@ import glob, json, os, re, struct, zlib
 RES = os.path.join(os.path.dirname(os.path.abspath(__file__)), "..", "Resources")
 
 # Sprites the code names itself (language images, eggs, the universal car).
-SPRITES = ["Textures/language00@" + n for n in (
+# English's atlas language00 and Chinese's language01 hold the same names.
+SPRITES = ["Textures/language0%d@%s" % (atlas, n) for atlas in (0, 1) for n in (
     "free", "level-up", "collected", "music", "sound", "language", "off_1", "on_1", "new-level",
     "no-money", "no-more-cultivate-dish", "no-place-on-the-track")] + [
     "Textures/UI@egg01", "Textures/UI@egg02",
