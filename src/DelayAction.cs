@@ -12,6 +12,7 @@ public class DelayActionBase
 {
     public DelayActionBase(string name, System.Action action)
     {
+        this.name = name;
         dead = false;
         // hash holds the object's default hash code, giving each instance an identity value.
         hash = GetHashCode();
@@ -118,7 +119,7 @@ public class DelayForCondition : DelayActionBase
         {
             action();
             _condition = null;
-            action = null;
+            this.action = null;
             dead = true;
         }
     }

@@ -255,6 +255,7 @@ public class DragTackingManager
                     Main.Instance.GamePlayer.DestoryCar(t.Car);
                     t.RefreshStateByCarState();
                     trash.PlayAnimator();
+                    Main.Instance.GamingUIView.CarGrid.SetHoldForGridItems(null, false);
                     return;
                 }
                 else

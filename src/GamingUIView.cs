@@ -223,6 +223,8 @@ public class GamingUIView : MonoBehaviour
             Background = null;
         }
         Main.Instance.GamePlayer.OnLanguageTagChanged -= _onLanguageChanged;
+        Main.Instance.GamePlayer.OnMoneyChange -= MoneyBar.UpdateMoney;
+        Main.Instance.GamePlayer.OnExperienceChange -= ExpBar.UpdateExp;
     }
 
     public void RefreshDataStartArrowUI()

@@ -52,6 +52,7 @@ public class SDKManager : MonoBehaviour {
 
 	private SDKPlatformEnum _platform;
 	private bool _isInit;
+	private int _callCount;
 
 	public bool IsInit {
 		get { return _isInit; }
@@ -75,7 +76,7 @@ public class SDKManager : MonoBehaviour {
 		if (!_isInit) return;
 
 		try {
-			string hash = Time.realtimeSinceStartup.GetHashCode().ToString();
+			string hash = Time.realtimeSinceStartup.GetHashCode().ToString() + "_" + (++_callCount);
 			_addActionToCache(hash, () => {
 					if (null != callback) callback(true);
 				},
@@ -96,7 +97,7 @@ public class SDKManager : MonoBehaviour {
 		if (!_isInit) return;
 
 		try {
-			string hash = Time.realtimeSinceStartup.GetHashCode().ToString();
+			string hash = Time.realtimeSinceStartup.GetHashCode().ToString() + "_" + (++_callCount);
 			_addActionToCache(hash, onSuccess, onFail);
 			Debug.LogWarning("* SDK.RequestAd > id = " + hash);
 			if (_platform == SDKPlatformEnum.Android) {

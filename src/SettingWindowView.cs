@@ -128,6 +128,7 @@ public class SettingWindowView : MonoBehaviour {
 		_musicOff.onValueChanged.RemoveAllListeners();
 		_soundOn.onValueChanged.RemoveAllListeners();
 		_soundOff.onValueChanged.RemoveAllListeners();
+		_languageDropdown.onValueChanged.RemoveAllListeners();
 	}
 
 	private void OnDestroy() {

@@ -66,7 +66,7 @@ public class ShopWindowView : MonoBehaviour
                     {
                         mWin = prefab.gameObject.AddComponent<ShopWindowView>();
                     }
-                    mWin.Setup(money, OnBuyCallBack);
+                    mWin.Setup(money, OnBuyCallBack, OnCloseWindow);
                     Main.Instance.GamingUIView.ShopWindow = mWin;
                     mWin.ShopUpdate();
                     // With free buying on, only the first item whose OpenLevel equals the player's
@@ -280,6 +280,10 @@ public class ShopWindowView : MonoBehaviour
                 }, () =>
                 {
                     Debug.LogWarning("** 广告获取失败");
+                    if (_onCloseWindow != null)
+                    {
+                        _onCloseWindow.Invoke();
+                    }
                     AudioBridge.Play(AudioAssetInfo.GetLoadPathFromIndex(0));
                     Destroy(gameObject);
                 });
@@ -287,6 +291,10 @@ public class ShopWindowView : MonoBehaviour
             else
             {
                 Debug.Log("创建广告 >  testCode : rdPool.length = " + _exitBtnRP.GetRandomPoolLength);
+                if (_onCloseWindow != null)
+                {
+                    _onCloseWindow.Invoke();
+                }
                 AudioBridge.Play(AudioAssetInfo.GetLoadPathFromIndex(0));
                 Destroy(gameObject);
             }
@@ -381,7 +389,7 @@ public class SpritesCacheManager
                     Sprite sp = null;
                     if (sprites != null && sprites.Length > 0)
                     {
-                        _dataDic.Add(absPath, new Dictionary<string, Sprite>());
+                        _dataDic[absPath] = new Dictionary<string, Sprite>();
                         foreach (Sprite item in sprites)
                         {
                             _dataDic[absPath].Add(item.name, item);
@@ -391,7 +399,7 @@ public class SpritesCacheManager
                             }
                         }
                     }
-                    finishCallback(sp, objs);
+                    finishCallback(sp, param);
                 });
         }
     }

@@ -160,6 +160,25 @@ namespace Tests
                 Assert.Equal(asked + 1, logs.Count(l => l.StartsWith("* SDK.RequestAd")));
                 Assert.Null(Find(game, "TopCanvas/Shop"));
 
+                // A window opened with a close callback answers it on every close, also when its
+                // exit ad fails.
+                int closed = 0;
+                for (int i = 0; i < 10; i++)
+                {
+                    Type(game, "ShopWindowView").GetMethod("CreateShopWindow").Invoke(null, new object[] {
+                        game.Main.TopCanvas.transform, 0L, (Action<int, long>)((id, p) => { }), (Action)(() => closed++) });
+                    game.Run("wait 0.5");
+                    int seen = logs.Count;
+                    game.Run("tap TopCanvas/Shop/Content/CloseBtn");
+                    string request = logs.Skip(seen).FirstOrDefault(l => l.StartsWith("* SDK.RequestAd"));
+                    if (request != null)
+                        Find(game, "SDKManager").SendMessage("onMsgFromAndroid", request.Substring(request.IndexOf("= ") + 2) + "@fail");
+                    game.Run("wait 0.5");
+                }
+                Assert.Contains("* SDK.onMsgFromSDK do fail()", logs);
+                Assert.Equal(10, closed);
+                Assert.Null(Find(game, "TopCanvas/Shop"));
+
                 game.Run("wait 300", "tap " + Slot(1), "wait 3", "tap MainCanvas/GamingUI/ShopGroup/ShopMenuBtn", "wait 0.5",
                     "drag " + Slot(1) + " MainCanvas/GamingUI/TrashBtn");
                 game.Run("tap TopCanvas/Shop/Content/Scroll View/Viewport/Content/ShopItem/FreeBtn");
