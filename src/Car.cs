@@ -148,12 +148,12 @@ public class Car {
 			MoneyBag += GenerateMoneyWithBuff(Time.deltaTime);
 			
             // 一圈后倒回，得到跑完一圈的金币
-            if (_currentDistance >= 1000f) {
+            if (_currentDistance >= CourtManager.LapLength) {
                 uint money = (uint)(MoneyBag);
                 Main.Instance.GamePlayer.Money += money;
 				Main.Instance.GamingUIView.EndPoint.OnAvtive(money);
 				MoneyBag = 0;
-				_currentDistance %= 1000f;
+				_currentDistance %= CourtManager.LapLength;
             }
         }
 

@@ -275,7 +275,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
         _view.FocusRect1.anchoredPosition = Vector2.zero;
         _view.FocusRect1.sizeDelta = Vector2.zero;
         CarLevelInfoItem data = Main.Instance.ConfigMgr.GetConfig<CarLevelInfo>().GetCarDataByLevel(Main.Instance.GamePlayer.MaxCarLevel);
-        float delay = 1000f / data.baseSpeed * 0.6f;
+        float delay = CourtManager.LapLength / data.baseSpeed * 0.6f;
         Debug.Log("第四步 > 延迟时间 = " + delay + " (秒)");
         DelayActionManager.Instance.AddDelayAction(new DelayBySeconds(delay, () => {
             QueueActionManager.AddAction(new QueueAction("NewPlayerGuide_step_04", () => {

@@ -94,9 +94,9 @@ public class RacingCarView : MonoBehaviour, IPointerClickHandler
     {
         if (m_Path != null && !PauseRuning)
         {
-            // The stored distance is divided by 1000 and multiplied by the path length to give a
+            // The stored distance is divided by the lap length and multiplied by the path length to give a
             // distance along the path.
-            m_Position = m_Path.PathLength * (carData._currentDistance / 1000);
+            m_Position = m_Path.PathLength * (carData._currentDistance / CourtManager.LapLength);
 
             transform.position = m_Path.EvaluatePositionAtUnit(m_Position, m_PositionUnits);
             transform.rotation = m_Path.EvaluateOrientationAtUnit(m_Position, m_PositionUnits);
@@ -179,7 +179,7 @@ public class RacingCarView : MonoBehaviour, IPointerClickHandler
         {
             // Snaps the car to its current distance first so the replayed effect appears at the
             // car.
-            m_Position = m_Path.PathLength * (carData._currentDistance / 1000);
+            m_Position = m_Path.PathLength * (carData._currentDistance / CourtManager.LapLength);
             transform.position = m_Path.EvaluatePositionAtUnit(m_Position, m_PositionUnits);
             transform.rotation = m_Path.EvaluateOrientationAtUnit(m_Position, m_PositionUnits);
             transform.Rotate(Roffset);
