@@ -149,7 +149,7 @@ public class Car {
 			
             // 一圈后倒回，得到跑完一圈的金币
             if (_currentDistance >= CourtManager.LapLength) {
-                uint money = (uint)(MoneyBag);
+                uint money = (uint)MoneyBag;
                 Main.Instance.GamePlayer.Money += money;
 				Main.Instance.GamingUIView.EndPoint.OnAvtive(money);
 				MoneyBag = 0;

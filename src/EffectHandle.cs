@@ -18,10 +18,10 @@ public class EffectHandle : MonoBehaviour
     /// <summary>
     /// 特效生命周期（即特效存活时间）。
     /// </summary>
-    public System.Single LifeTime = 2.0f;
+    public float LifeTime = 2.0f;
 
-    System.Single lifeTime;
-    Boolean isDestory;
+    float lifeTime;
+    bool isDestory;
 
     void Start()
     {

@@ -37,7 +37,7 @@ public class GamingUIView : MonoBehaviour
     {
         SpeedUpBtn = transform.Find("SpeedUpBtn").gameObject;
 
-        var buff = (Main.Instance.GamePlayer.CarMgr.GetGlobalBuff("GlobalRushBuff") as GlobalRushBuff);
+        var buff = Main.Instance.GamePlayer.CarMgr.GetGlobalBuff("GlobalRushBuff");
         if (buff == null)
         {
             SpeedUpBtn.SetActive(false);
@@ -248,7 +248,7 @@ public class GamingUIView : MonoBehaviour
         {
             _arrowText.text = "+10%";
             _arrowIcon.gameObject.SetActive(true);
-            var buff = (Main.Instance.GamePlayer.CarMgr.GetGlobalBuff("GlobalMaxCullOnTraceBuff") as GlobalMaxCullOnTraceBuff);
+            var buff = Main.Instance.GamePlayer.CarMgr.GetGlobalBuff("GlobalMaxCullOnTraceBuff");
             if (buff == null)
             {
                 Main.Instance.GamePlayer.CarMgr.AddGlobalBuffComponent(new GlobalMaxCullOnTraceBuff());
@@ -258,7 +258,7 @@ public class GamingUIView : MonoBehaviour
         {
             _arrowText.text = Main.Instance.GamePlayer.RacingCarNum.ToString() + "/" + cap.ToString();
             _arrowIcon.gameObject.SetActive(false);
-            var buffff = (Main.Instance.GamePlayer.CarMgr.GetGlobalBuff("GlobalMaxCullOnTraceBuff") as GlobalMaxCullOnTraceBuff);
+            var buffff = Main.Instance.GamePlayer.CarMgr.GetGlobalBuff("GlobalMaxCullOnTraceBuff");
             if (buffff != null)
             {
                 buffff.m_OnBuffFinish();

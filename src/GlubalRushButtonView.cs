@@ -156,7 +156,7 @@ public class GlubalRushButtonView : MonoBehaviour
 
     string TimerShortUnit(int second)
     {
-        second = second % (3600);
+        second = second % 3600;
         long m = second / 60;
         second = second % 60;
         return string.Format("{0}:{1:00}", m, second);

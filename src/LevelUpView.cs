@@ -108,12 +108,12 @@ public class LevelUpView : MonoBehaviour
 
 	public void Setup(int addParkingSpace, int addDriveCarNum, int money)
 	{
-		_CloseBtn.onClick.AddListener(new UnityEngine.Events.UnityAction(() => {
+		_CloseBtn.onClick.AddListener(() => {
 			GameObject.Destroy(gameObject);
 			AudioBridge.Play (AudioAssetInfo.GetLoadPathFromIndex (0));
 			if (CloseAction != null)
 				CloseAction();
-		}));
+		});
 
 		float delaySec = 0.25f;
 		if (addParkingSpace > 0) {

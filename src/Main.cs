@@ -407,7 +407,7 @@ public class Main : MonoBehaviour
         AudioManager.Instance.MuteAC = !GamePlayer.IsSoundOn;
         AudioManager.Instance.MuteBGM = !GamePlayer.IsMusicOn;
 
-        var rushBuff = (GlobalRushBuff)GamePlayer.CarMgr.GetGlobalBuff("GlobalRushBuff");
+        var rushBuff = GamePlayer.CarMgr.GetGlobalBuff("GlobalRushBuff");
         if (rushBuff != null) {
             if(!AudioManager.Instance.IsBGMPlaying(AudioAssetInfo.GetLoadPathFromIndex(5))) {
                 AudioManager.Instance.PlayBGM(AudioAssetInfo.GetLoadPathFromIndex(5));

@@ -97,9 +97,9 @@ public class NewPlayerGuideManager : MonoBehaviour {
         else if (_instance != this) {
             Destroy(this);
         }
-        Image image = base.GetComponent<Image>();
+        Image image = GetComponent<Image>();
         if (image == null) {
-            image = base.gameObject.AddComponent<Image>();
+            image = gameObject.AddComponent<Image>();
         }
         if (image) {
             image.sprite = null;

@@ -378,7 +378,7 @@ public class Player : MonoBehaviour
             levelUpData.Money = newInfo.upgradeAwardMoney;
             if (levelUpData.Money > 0)
             {
-                Money += (uint)levelUpData.Money;
+                Money += levelUpData.Money;
             }
             OnPlayerLevelUp(levelUpData);
         }
@@ -474,10 +474,10 @@ public class Player : MonoBehaviour
     {
         if (Universal)
         {
-            int max = 8 - (int)oldlevel / 5;
+            int max = 8 - oldlevel / 5;
             int newmax = oldlevel + max;
-            int newmin = (int)oldlevel - Mathf.Abs(6 - max);
-            int newlel = UnityEngine.Random.Range((int)newmin, (int)newmax);
+            int newmin = oldlevel - Mathf.Abs(6 - max);
+            int newlel = UnityEngine.Random.Range(newmin, newmax);
             newlel = Mathf.Min(newlel, MaxCarLevel + 1);
             newlel = Mathf.Max(newlel, 1);
             newlel = Mathf.Min(newlel, LastCarLevel);
@@ -562,7 +562,7 @@ public class Player : MonoBehaviour
     public bool DestoryCar(Car car)
     {
         int index = car.SlotIndex;
-        Money += (uint)car.Price;
+        Money += car.Price;
         CarMgr.RemoveCar(car);
         if (OnDestoryCar != null)
         {
@@ -763,7 +763,7 @@ public class Player : MonoBehaviour
         _currentSaveData.maxCarLevel = _MaxCarLevel;
         _currentSaveData.lastQuitTime = DateTimeToUnixTimestamp(DateTime.UtcNow);
         CarMgr.UpdateCarList();
-        _currentSaveData.cars = new CarSaveData[(CarMgr.StandByCars.Count + CarMgr.RacingCars.Count)];
+        _currentSaveData.cars = new CarSaveData[CarMgr.StandByCars.Count + CarMgr.RacingCars.Count];
         int realIndex = 0;
         for (int i = 0; i < CarMgr.AllCars.Length; i++)
         {
@@ -842,8 +842,8 @@ public class Player : MonoBehaviour
     /// </summary>
     public void RefreshOfflineGlobalBuff()
     {
-        CarMgr.StartAllOfflineBuff((long)(DateTimeToUnixTimestamp(DateTime.UtcNow) - _currentSaveData.lastQuitTime));
-        CarMgr.UpdateGlobalBuff((long)(DateTimeToUnixTimestamp(DateTime.UtcNow) - _currentSaveData.lastQuitTime));
+        CarMgr.StartAllOfflineBuff(DateTimeToUnixTimestamp(DateTime.UtcNow) - _currentSaveData.lastQuitTime);
+        CarMgr.UpdateGlobalBuff(DateTimeToUnixTimestamp(DateTime.UtcNow) - _currentSaveData.lastQuitTime);
     }
 
 

@@ -230,7 +230,7 @@ public class ShopWindowView : MonoBehaviour
         // The pool is drawn once per window, and ad readiness is asked for only when the draw is
         // true. The answer arrives through a callback, which may come after the player has already
         // closed the window.
-        m_hasExitAdRequest = (bool)(_exitBtnRP.PopValueFromRandomPool(0, 1));
+        m_hasExitAdRequest = (bool)_exitBtnRP.PopValueFromRandomPool(0, 1);
         if (m_hasExitAdRequest && SDKManager.HasInstance)
         {
             SDKManager.Instance.HasAdIsReady(SDKManager.AdPlaceEnum.ExitShop, (hasAd) =>
