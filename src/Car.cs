@@ -281,7 +281,7 @@ public class Car {
 
     public CarSaveData GetCarSaveData()
     {
-        var d = new CarSaveData()
+        return new CarSaveData()
         {
             level = Level,
             slotIndex = SlotIndex,
@@ -289,7 +289,6 @@ public class Car {
             currentDistance = _currentDistance,
             buffs = GetBuffSaveData()
         };
-        return d;
     }
     #endregion
 }

@@ -385,7 +385,6 @@ public class CarManager
 	/// <param name="car2"></param>
 	public void SwitchCar(Car car1, Car car2)
 	{
-		Car carTmp = car2;
 		// Saves car1's slot before it is overwritten, then swaps both the array entries and both
 		// SlotIndex values. Both cars must already be in the array.
 		int old = car1.SlotIndex;
@@ -439,8 +438,7 @@ public class CarManager
 	#region static method
 	public static Car CreateCar(int level)
 	{
-		Car car = new Car(GetDataByLevel(level));
-		return car;
+		return new Car(GetDataByLevel(level));
 	}
 	/// <summary>
 	/// 按等级获取车辆配置

@@ -23,12 +23,7 @@ public class ConfigManager{
 
 	public T GetConfig<T>() where T : ScriptableObject
 	{
-		
-		ScriptableObject o = _ConfigDic[typeof(T)];
-
-
-
-		return o as T;
+		return _ConfigDic[typeof(T)] as T;
 	}
 		
 

@@ -274,9 +274,8 @@ public class GamingUIView : MonoBehaviour
 
     public void PlayExpEffect(Vector3 startPos)
     {
-        ResourcesLoadBridge.LoadPrefab("Effect/exp/EXP", (obj, parmas) =>
+        ResourcesLoadBridge.LoadPrefab("Effect/exp/EXP", (go, parmas) =>
         {
-            var go = obj;
             if (go)
             {
                 go.transform.Find("ParticleSmoke2").GetComponent<ParticleSystem>().Clear();
@@ -298,9 +297,8 @@ public class GamingUIView : MonoBehaviour
 
     public void PlayComboAddMoneyEffect(Vector3 startPos)
     {
-        ResourcesLoadBridge.LoadPrefab("Effect/exp/MoneyAdd", (obj, parmas) =>
+        ResourcesLoadBridge.LoadPrefab("Effect/exp/MoneyAdd", (go, parmas) =>
         {
-            var go = obj;
             if (go)
             {
                 go.transform.Find("ParticleSmoke2").GetComponent<ParticleSystem>().Clear();
@@ -314,9 +312,8 @@ public class GamingUIView : MonoBehaviour
 
     public void PlayOfflineAddMoneyEffect()
     {
-        ResourcesLoadBridge.LoadPrefab("Effect/exp/MoneyAdd1", (obj, parmas) =>
+        ResourcesLoadBridge.LoadPrefab("Effect/exp/MoneyAdd1", (go, parmas) =>
         {
-            var go = obj;
             if (go)
             {
                 var root = Main.Instance.MainCanvas.transform as RectTransform;
@@ -328,7 +325,7 @@ public class GamingUIView : MonoBehaviour
                 go.transform.SetParent(Main.Instance.EffectLayer, false);
                 go.transform.position = startPos;
                 var delay = Random.Range(1, 1.5f);
-                obj.transform.GetComponent<EffectHandle>().LifeTime = delay;
+                go.transform.GetComponent<EffectHandle>().LifeTime = delay;
 
                 go.transform.DOMove(MoneyBar.transform.Find("Money/MoneyBG").position, delay);
             }

@@ -117,10 +117,9 @@ public class GiftManager:MonoBehaviour
                         var effectHandle = prefab.GetComponent<EffectHandle>();
                         if ( effectHandle )
                         {
-                            var index = placeId;
                             effectHandle.OnDestroy += () =>
                             {
-                                var itemView = Main.Instance.GamingUIView.CarGrid.GetItemViewByIndex( index );
+                                var itemView = Main.Instance.GamingUIView.CarGrid.GetItemViewByIndex( placeId );
                                 if ( itemView )
                                 {
                                     itemView.RefreshStateByCarState();

@@ -174,17 +174,15 @@ public class GlobalMaxCullOnTraceBuff : GlobalBuffComponent {
 		// Turns off emission on the "partic 2" child so live particles can finish, then destroys
 		// the effect after 5 seconds.
 		if (_buffEffectGo) {
-			GameObject buff = _buffEffectGo;
-			ParticleSystem.EmissionModule module = buff.transform.Find("partic 2").GetComponent<ParticleSystem>().emission;
+			ParticleSystem.EmissionModule module = _buffEffectGo.transform.Find("partic 2").GetComponent<ParticleSystem>().emission;
 			module.enabled = false;
 	
-			GameObject.Destroy(buff, 5);
+			GameObject.Destroy(_buffEffectGo, 5);
 			_buffEffectGo = null;
 		}
 
 		if (_traceEffGo) {
-			GameObject traceEff = _traceEffGo;
-			GameObject.Destroy(traceEff);
+			GameObject.Destroy(_traceEffGo);
 			_traceEffGo = null;
 		}
 	}

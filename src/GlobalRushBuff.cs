@@ -78,8 +78,7 @@ public class GlobalRushBuff : GlobalBuffComponent
         Main.Instance.CarGroup.RefreshCarsSpeedTail();
         if (_buffEffectGo)
         {
-            var go = _buffEffectGo;
-            UnityEngine.Object.Destroy(go, 5f);
+            UnityEngine.Object.Destroy(_buffEffectGo, 5f);
             _buffEffectGo = null;
         }
     }

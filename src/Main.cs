@@ -434,8 +434,7 @@ public class Main : MonoBehaviour
 
 	public void PlayEffect(string path , Action<GameObject> callback)
 	{
-		ResourcesLoadBridge.LoadPrefab (path, (GameObject obj , object[] parmas) => {
-			var prefab = obj;
+		ResourcesLoadBridge.LoadPrefab (path, (GameObject prefab , object[] parmas) => {
 			if(prefab)
 			{
 				prefab.transform.SetParent(EffectLayer, false);

@@ -84,8 +84,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
 
     public static void Dispose() {
         if (_instance != null) {
-            NewPlayerGuideManager mgr = _instance;
-            GameObject.Destroy(mgr.gameObject);
+            GameObject.Destroy(_instance.gameObject);
             _instance = null;
         }
     }
@@ -171,8 +170,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
     private void FirstStepCheck() {
         if (_isCreat) {
             if (Main.Instance.GamePlayer.StandByCarNum == 2) {
-                GameObject obj = _novHandCache;
-                Destroy(obj);
+                Destroy(_novHandCache);
                 _novHandCache = null;
                 NewPlayerStep = 2;
                 _isCreat = false;
@@ -218,8 +216,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
                         }
                     }));
                 }
-                GameObject obj = _novHandCache;
-                Destroy(obj);
+                Destroy(_novHandCache);
                 _novHandCache = null;
                 NewPlayerStep = 3;
                 _isCreat = false;
@@ -256,8 +253,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
     private void ThirdStepCheck() {
         if (_isCreat) {
             if (Main.Instance.GamePlayer.CarMgr.RacingCars.Count == 1) {
-                GameObject obj = _novHandCache;
-                Destroy(obj);
+                Destroy(_novHandCache);
                 _novHandCache = null;
                 NewPlayerStep = 4;
                 _isCreat = false;
@@ -302,8 +298,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
     private void FourthStepCheck() {
         if (_isCreat) {
             if (Main.Instance.GamePlayer.CarMgr.AllCars[0].CarState == eCarState.Standby) {
-                GameObject obj = _novHandCache;
-                Destroy(obj);
+                Destroy(_novHandCache);
                 _novHandCache = null;
                 NewPlayerStep = -1;
                 _isCreat = false;

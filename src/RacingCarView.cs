@@ -184,7 +184,6 @@ public class RacingCarView : MonoBehaviour, IPointerClickHandler
             transform.rotation = m_Path.EvaluateOrientationAtUnit(m_Position, m_PositionUnits);
             transform.Rotate(Roffset);
 
-            LocalRushBuff localRushBuffData = rushBuff as LocalRushBuff;
             playRushEffect();
             return true;
         }

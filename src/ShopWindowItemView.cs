@@ -44,7 +44,6 @@ public class ShopWindowItemView : MonoBehaviour {
 
 	public static void Create(Transform parent, ShopItemViewInfo info, System.Action<int, long> OnBuyCallBack,
             List<ShopWindowItemView> shopList) {
-		Transform rets = null;
 		ResourcesLoadBridge.LoadPrefab(Main.Instance.ConfigMgr.GetConfig<GameInfo>().ShopItemAssetPath, (prefab, objs) => {
 			if (prefab) {
 				prefab.transform.SetParent(parent, false);
@@ -56,7 +55,6 @@ public class ShopWindowItemView : MonoBehaviour {
 				ResourcesLoadBridge.LoadSprite(info.IconPath, (sp, others) => {
 					if(sp){
                       itemView.Setup(info, sp, OnBuyCallBack);
-					    rets = prefab.transform;
 						}
 				});
 			}
@@ -108,8 +106,7 @@ public class ShopWindowItemView : MonoBehaviour {
     private void _freebtnOnClick() {
 	    CarShop.eErrorType eErrorType = Main.Instance.GameCarShop.ConditionCheck(0);
         if (eErrorType != CarShop.eErrorType.None) {
-		    string text = string.Empty;
-		    text = eErrorType == CarShop.eErrorType.NoMoney ? "no-money" : "no-more-cultivate-dish";
+		    string text = eErrorType == CarShop.eErrorType.NoMoney ? "no-money" : "no-more-cultivate-dish";
 		    DialogManger.Instance.OpenImageDialog(text);
 	    }
 	    else {
