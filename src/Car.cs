@@ -29,7 +29,7 @@ public class Car {
     /// </summary>
 	public float _currentDistance = 0.0f;
 
-	public float GetMoneyRatio = 1;
+	public float MoneyRatio = 1;
 
     #region global buff
 
@@ -151,7 +151,7 @@ public class Car {
             if (_currentDistance >= CourtManager.LapLength) {
                 uint money = (uint)MoneyBag;
                 Main.Instance.GamePlayer.Money += money;
-				Main.Instance.GamingUIView.EndPoint.OnAvtive(money);
+				Main.Instance.GamingUIView.EndPoint.OnActive(money);
 				MoneyBag = 0;
 				_currentDistance %= CourtManager.LapLength;
             }
@@ -237,7 +237,7 @@ public class Car {
 	public float GenerateMoney(float seconds) {
         if(seconds<=0)
             return 0;
-		return ConfigData.lapReward * seconds * GetMoneyRatio ;
+		return ConfigData.lapReward * seconds * MoneyRatio ;
 	}
 	
 	//带速度buff的
@@ -245,12 +245,12 @@ public class Car {
 	{
         if (seconds <= 0)
             return 0;
-        return ConfigData.lapReward * CarSpeed / ConfigData.baseSpeed * seconds * GetMoneyRatio;
+        return ConfigData.lapReward * CarSpeed / ConfigData.baseSpeed * seconds * MoneyRatio;
 	}
 
     public long GetCurMoneyPerSec()
     {
-        return (long)(ConfigData.lapReward * CarSpeed / ConfigData.baseSpeed * GetMoneyRatio);
+        return (long)(ConfigData.lapReward * CarSpeed / ConfigData.baseSpeed * MoneyRatio);
     }
 
     #region Archive

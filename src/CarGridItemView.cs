@@ -62,9 +62,9 @@ public class CarGridItemView : MonoBehaviour,  IBeginDragHandler , IDragHandler 
         return _LevelTex;
     }
 
-    public void ShowCombineEffect(bool onff)
+    public void ShowCombineEffect(bool onOff)
     {
-        _blueCombineEffect.gameObject.SetActive(onff);
+        _blueCombineEffect.gameObject.SetActive(onOff);
     }
     /// <summary>
     /// 融合飞行动画碎片obj
@@ -90,7 +90,7 @@ public class CarGridItemView : MonoBehaviour,  IBeginDragHandler , IDragHandler 
 
         FlyBackIcon.sprite = _carIcon.sprite;
         FlyBackIcon.transform.position = startPos;
-        FlyBackAnim = FlyBackIcon.transform.DOMove(transform.transform.position, 0.2f).OnComplete(() =>
+        FlyBackAnim = FlyBackIcon.transform.DOMove(transform.position, 0.2f).OnComplete(() =>
         {
             GameObject.Destroy(FlyBackIcon.gameObject);
             FlyBackIcon = null;

@@ -64,7 +64,7 @@ public class CarGroupView : MonoBehaviour
                     }
                     else
                     {
-                        carView.HidenSpeedTail();
+                        carView.HideSpeedTail();
                     }
                 }
             }

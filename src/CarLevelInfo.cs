@@ -59,10 +59,10 @@ public class CarLevelInfo : ScriptableObject
 
 		// For example, level 1 reads index 0. Level 0 or a level past the array end logs an error
 		// and returns null.
-		int v = level - 1;
-		if (v >= 0 && v < curCarLevelInfos.Length)
+		int index = level - 1;
+		if (index >= 0 && index < curCarLevelInfos.Length)
 		{
-			return curCarLevelInfos[v];
+			return curCarLevelInfos[index];
 		}
 
         Debug.LogError(string.Format("*** CarLevelInfo.GetCarDataByLevel Error :: level = {0} , curCarLevelInfos.length = {1}", level, curCarLevelInfos == null ? " null" : curCarLevelInfos.Length.ToString()));

@@ -17,19 +17,19 @@ public class CollectNotifyView : MonoBehaviour
 {
 	private bool _isInit;
 
-	Button _blackgound;
+	Button _background;
 	Button _closeBtn;
 	public Button _rewarBtn;
 
-	Text _rewarText;
+	Text _rewardText;
 
 	Image _collectedImg;
 	Image _adImg;
 
 	public Action _onClose;
-	private Action _onRewar;
+	private Action _onReward;
 
-	public static void CreateCollectNotifyView(Transform parent, long money,Action<CollectNotifyView> closeAction = null, Action<CollectNotifyView> rewarAction = null)
+	public static void CreateCollectNotifyView(Transform parent, long money,Action<CollectNotifyView> closeAction = null, Action<CollectNotifyView> rewardAction = null)
 	{
 		QueueActionManager.AddAction("CollectNotifyView", () =>
 		{
@@ -58,9 +58,9 @@ public class CollectNotifyView : MonoBehaviour
                         }
                        
                     }, () => {
-                        if (rewarAction != null)
+                        if (rewardAction != null)
                         {
-                            rewarAction(view);
+                            rewardAction(view);
                         }
                         else
                         {
@@ -81,12 +81,12 @@ public class CollectNotifyView : MonoBehaviour
 	{
 		// These child paths must exist in the prefab; a missing one makes Find return null and the
 		// GetComponent call throw.
-		_blackgound = transform.Find("BackGround").GetComponent<Button>();
+		_background = transform.Find("BackGround").GetComponent<Button>();
 		_closeBtn = transform.Find("Close").GetComponent<Button>();
 
 		_rewarBtn = transform.Find("rewardButton").GetComponent<Button>();
 
-		_rewarText = transform.Find("Content/Text").GetComponent<Text>();
+		_rewardText = transform.Find("Content/Text").GetComponent<Text>();
 		_collectedImg = transform.Find("Collected").GetComponent<Image>();
 		_adImg = transform.Find("rewardButton/playImg").GetComponent<Image>();
 	}
@@ -111,15 +111,15 @@ public class CollectNotifyView : MonoBehaviour
 		}
 	}
 
-	public void Setup(long money , Action OnClose, Action OnRewarAction)
+	public void Setup(long money , Action OnClose, Action OnRewardAction)
 	{
 		this._onClose = OnClose;
-		this._onRewar = OnRewarAction;
+		this._onReward = OnRewardAction;
 		// Listeners are added on every call, so calling Setup twice makes each button fire its
 		// callback twice.
 		_closeBtn.onClick.AddListener(_closeFunc);
-		_rewarBtn.onClick.AddListener(_onRewarClick);
-		_rewarText.text = MoneyUnit.MoneyToStr(money);
+		_rewarBtn.onClick.AddListener(_onRewardClick);
+		_rewardText.text = MoneyUnit.MoneyToStr(money);
 		// Sets the localized "collected" image right away, and again on every language change.
 		_onLanguageChanged();
 
@@ -143,11 +143,11 @@ public class CollectNotifyView : MonoBehaviour
 	}
 
 
-	private void _onRewarClick()
+	private void _onRewardClick()
 	{
-		if (_onRewar != null)
+		if (_onReward != null)
 		{
-			_onRewar();
+			_onReward();
 		}
 	}
 }

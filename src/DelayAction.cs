@@ -169,11 +169,11 @@ public class DelayToNextFrame : DelayActionBase
 public class SimpleLoopAction : DelayActionBase
 {
     float lastRunTime;
-    float inverval;
+    float interval;
 
-    public SimpleLoopAction(System.Action action, float inverval) : base("SimpleLoopAction", action)
+    public SimpleLoopAction(System.Action action, float interval) : base("SimpleLoopAction", action)
     {
-        this.inverval = inverval;
+        this.interval = interval;
     }
 
     public override void Init()
@@ -186,7 +186,7 @@ public class SimpleLoopAction : DelayActionBase
         float time = Time.realtimeSinceStartup - lastRunTime;
         // lastRunTime is reset before the action runs, so each interval is measured from the
         // previous run.
-        if (time >= inverval)
+        if (time >= interval)
         {
             lastRunTime = Time.realtimeSinceStartup;
             action();

@@ -178,10 +178,10 @@ public class DialogManger
     }
 
 
-    public void OpenCollectNotifyViewDialog(long money, Action<CollectNotifyView> closeAction = null, Action<CollectNotifyView> rewarAction = null)
+    public void OpenCollectNotifyViewDialog(long money, Action<CollectNotifyView> closeAction = null, Action<CollectNotifyView> rewardAction = null)
     {
         _root.transform.SetAsLastSibling();
-        CollectNotifyView.CreateCollectNotifyView(_root.transform, money, closeAction, rewarAction);
+        CollectNotifyView.CreateCollectNotifyView(_root.transform, money, closeAction, rewardAction);
     }
 
     public void OpenSettingWindowDialog(Action closeAction = null)

@@ -252,7 +252,7 @@ public class DragTackingManager
                 // racing check and the fly-back below.
                 if (Main.Instance.GamePlayer.allCarNum > 1)
                 {
-                    Main.Instance.GamePlayer.DestoryCar(t.Car);
+                    Main.Instance.GamePlayer.DestroyCar(t.Car);
                     t.RefreshStateByCarState();
                     trash.PlayAnimator();
                     Main.Instance.GamingUIView.CarGrid.SetHoldForGridItems(null, false);

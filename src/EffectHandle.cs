@@ -21,7 +21,7 @@ public class EffectHandle : MonoBehaviour
     public float LifeTime = 2.0f;
 
     float lifeTime;
-    bool isDestory;
+    bool isDestroyed;
 
     void Start()
     {
@@ -79,7 +79,7 @@ public class EffectHandle : MonoBehaviour
 
     void Update()
     {
-        if(isDestory)
+        if(isDestroyed)
         {
             return;
         }
@@ -93,7 +93,7 @@ public class EffectHandle : MonoBehaviour
             }
             UnityEngine.GameObject.Destroy(gameObject);
             // The flag stops further countdown and callbacks once destruction has been requested.
-            isDestory = true;
+            isDestroyed = true;
         }
     }
 }

@@ -23,7 +23,7 @@ public class EndPointView : MonoBehaviour
         _anim = GetComponent<Animation>();
     }
 
-    public void OnAvtive( uint money )
+    public void OnActive( uint money )
     {
         _anim.Play( "EndPointScale" );
 

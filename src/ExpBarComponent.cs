@@ -19,10 +19,10 @@ public class ExpBarComponent : MonoBehaviour
         int step = (int)Mathf.Abs( expRange.y - expRange.x );
 
         levelText.text = Main.Instance.GamePlayer.PlayerLevel.ToString();
-        float setp = (Main.Instance.GamePlayer.Experience - expRange.x);
+        float expInLevel = Main.Instance.GamePlayer.Experience - expRange.x;
         ExpText.text = string.Empty;
 
-        _targetPerValue = setp / step;
+        _targetPerValue = expInLevel / step;
 
         if (fading)
         {

@@ -21,7 +21,7 @@ public class GamingUIView : MonoBehaviour
     private GameObject _raceTrack;
     private GamingUIResInfo _info;
 
-    private GameObject _starArrowGoup;
+    private GameObject _starArrowGroup;
     public EndPointView EndPoint;
     private GameObject arrowEffect;
     private Text _arrowText;private Image _arrowIcon;
@@ -164,9 +164,9 @@ public class GamingUIView : MonoBehaviour
             TrashButtonEffectPoint = TrashButton.transform.Find("EffectPoint");
         }
 
-        if (!_starArrowGoup)
+        if (!_starArrowGroup)
         {
-            _starArrowGoup = _raceTrack.transform.Find("content/StarArrowGroup").gameObject;
+            _starArrowGroup = _raceTrack.transform.Find("content/StarArrowGroup").gameObject;
         }
 
         if (!_arrowText)
@@ -229,7 +229,7 @@ public class GamingUIView : MonoBehaviour
 
     public void RefreshDataStartArrowUI()
     {
-        _starArrowGoup.transform.DisposeChildren();
+        _starArrowGroup.transform.DisposeChildren();
         var player = Main.Instance.GamePlayer;
         var cap = player.MaxRacingCap;
         for (int i = 0; i < cap; i++)
@@ -238,7 +238,7 @@ public class GamingUIView : MonoBehaviour
             {
                 if (prefab)
                 {
-                    prefab.transform.SetParent(_starArrowGoup.transform, false);
+                    prefab.transform.SetParent(_starArrowGroup.transform, false);
                     if (i < player.RacingCarNum)
                         prefab.GetComponent<Button>().interactable = false;
                 }
@@ -258,11 +258,11 @@ public class GamingUIView : MonoBehaviour
         {
             _arrowText.text = Main.Instance.GamePlayer.RacingCarNum.ToString() + "/" + cap.ToString();
             _arrowIcon.gameObject.SetActive(false);
-            var buffff = Main.Instance.GamePlayer.CarMgr.GetGlobalBuff("GlobalMaxCullOnTraceBuff");
-            if (buffff != null)
+            var buff = Main.Instance.GamePlayer.CarMgr.GetGlobalBuff("GlobalMaxCullOnTraceBuff");
+            if (buff != null)
             {
-                buffff.m_OnBuffFinish();
-                Main.Instance.GamePlayer.CarMgr.RemoveGlobalBuffComponent(buffff);
+                buff.m_OnBuffFinish();
+                Main.Instance.GamePlayer.CarMgr.RemoveGlobalBuffComponent(buff);
             }
         }
     }
@@ -274,7 +274,7 @@ public class GamingUIView : MonoBehaviour
 
     public void PlayExpEffect(Vector3 startPos)
     {
-        ResourcesLoadBridge.LoadPrefab("Effect/exp/EXP", (go, parmas) =>
+        ResourcesLoadBridge.LoadPrefab("Effect/exp/EXP", (go, objs) =>
         {
             if (go)
             {
@@ -297,7 +297,7 @@ public class GamingUIView : MonoBehaviour
 
     public void PlayComboAddMoneyEffect(Vector3 startPos)
     {
-        ResourcesLoadBridge.LoadPrefab("Effect/exp/MoneyAdd", (go, parmas) =>
+        ResourcesLoadBridge.LoadPrefab("Effect/exp/MoneyAdd", (go, objs) =>
         {
             if (go)
             {
@@ -312,7 +312,7 @@ public class GamingUIView : MonoBehaviour
 
     public void PlayOfflineAddMoneyEffect()
     {
-        ResourcesLoadBridge.LoadPrefab("Effect/exp/MoneyAdd1", (go, parmas) =>
+        ResourcesLoadBridge.LoadPrefab("Effect/exp/MoneyAdd1", (go, objs) =>
         {
             if (go)
             {

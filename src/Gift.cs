@@ -39,19 +39,19 @@ public class Gift
     public int OpenBox(int Level)
     {
 
-        int tempNum = UnityEngine.Random.Range(1, 100);
+        int roll = UnityEngine.Random.Range(1, 100);
 
         _giftStats = eGiftStat.Open;
 
-        if (tempNum <= 10)
+        if (roll <= 10)
         {
             return (Level / 2);
         }
-        else if (tempNum > 10 && tempNum <= 60)
+        else if (roll > 10 && roll <= 60)
         {
             return (Level / 2 - 2);
         }
-        else if (tempNum > 60 && tempNum <= 90)
+        else if (roll > 60 && roll <= 90)
         {
             return (Level / 2 - 1);
         }

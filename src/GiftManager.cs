@@ -104,10 +104,10 @@ public class GiftManager:MonoBehaviour
         int placeId = Main.Instance.GamePlayer.CarMgr.findPlace();
         if ( placeId > -1 )
         {
-            Car tempCar = new Car( Main.Instance.ConfigMgr.GetConfig<CarLevelInfo>().GetCarDataByLevel( level ) );
-            tempCar.CarState = isShopGift ? eCarState.ShopPak : eCarState.Package;
+            Car giftCar = new Car( Main.Instance.ConfigMgr.GetConfig<CarLevelInfo>().GetCarDataByLevel( level ) );
+            giftCar.CarState = isShopGift ? eCarState.ShopPak : eCarState.Package;
             string giftPrefabPath = isShopGift ? "Objects/Gifts/AirdropGiftboxShop/AirdropGiftbox" : "Objects/Gifts/AirdropGiftbox/AirdropGiftbox";
-            if ( Main.Instance.GamePlayer.CarMgr.AddNewCar( tempCar, placeId ) )
+            if ( Main.Instance.GamePlayer.CarMgr.AddNewCar( giftCar, placeId ) )
             {
                 Main.Instance.PlayEffect( giftPrefabPath, prefab =>
                 {
@@ -138,29 +138,29 @@ public class GiftManager:MonoBehaviour
 
     private int GetRandomLevel( int Level, int times )
     {
-        int tempNum = (int)_randomPool.PopValueFromRandomPool(0, 3);
-        int tempLevel = 0;
-        switch ( tempNum )
+        int roll = (int)_randomPool.PopValueFromRandomPool(0, 3);
+        int giftLevel = 0;
+        switch ( roll )
         {
             case -1:
-                tempLevel = 99;
+                giftLevel = 99;
 
                 break;
             case 1:
-                tempLevel = Level / 2 - 2;
+                giftLevel = Level / 2 - 2;
                 break;
 
             case 2:
-                tempLevel = Level / 2 - 1;
+                giftLevel = Level / 2 - 1;
                 break;
             case 3:
-                tempLevel = Level / 2 - 3;
+                giftLevel = Level / 2 - 3;
                 break;
             default:
-                tempLevel = Level / 2;
+                giftLevel = Level / 2;
                 break;
         }
-        return tempLevel < 1 ? 1 : tempLevel;
+        return giftLevel < 1 ? 1 : giftLevel;
     }
 
     RandomPool m_randomPool = null;
@@ -193,9 +193,9 @@ public class GiftManager:MonoBehaviour
                 {
                     giftLv = 1;
                 }
-                Car tempCar = new Car( Main.Instance.ConfigMgr.GetConfig<CarLevelInfo>().GetCarDataByLevel( giftLv ) );
-                tempCar.CarState = eCarState.Package;
-                if ( Main.Instance.GamePlayer.CarMgr.AddNewCar( tempCar, placeId ) )
+                Car giftCar = new Car( Main.Instance.ConfigMgr.GetConfig<CarLevelInfo>().GetCarDataByLevel( giftLv ) );
+                giftCar.CarState = eCarState.Package;
+                if ( Main.Instance.GamePlayer.CarMgr.AddNewCar( giftCar, placeId ) )
                 {
                     cycleBool = true;
                 }

@@ -146,13 +146,13 @@ public class GlobalMaxCullOnTraceBuff : GlobalBuffComponent {
 			if (car.CarState == eCarState.Racing) {
 				if (!car.VerifyGlobalBuffTag("GlobalMaxCullOnTraceBuff")) {
 					car.AddGlobalBuffTag("GlobalMaxCullOnTraceBuff");
-					car.GetMoneyRatio *= 1.1f;
+					car.MoneyRatio *= 1.1f;
 					Main.Instance.GamingUIView.RefreshMoneyBar(Main.Instance.GamePlayer.GetCurMoneyPerSec());
 				}
 			} else {
 				if (car.VerifyGlobalBuffTag("GlobalMaxCullOnTraceBuff")) {
 					car.RemoveGlobalBuffTag("GlobalMaxCullOnTraceBuff");
-					car.GetMoneyRatio /= 1.1f;
+					car.MoneyRatio /= 1.1f;
 				}
 			}
 		}
@@ -167,7 +167,7 @@ public class GlobalMaxCullOnTraceBuff : GlobalBuffComponent {
 				continue;
 			if (car.VerifyGlobalBuffTag("GlobalMaxCullOnTraceBuff")) {
 				car.RemoveGlobalBuffTag("GlobalMaxCullOnTraceBuff");
-				car.GetMoneyRatio /= 1.1f;
+				car.MoneyRatio /= 1.1f;
 			}
 		}
 
@@ -202,12 +202,12 @@ public class GlobalMaxCullOnTraceBuff : GlobalBuffComponent {
 			if (car.CarState == eCarState.Racing) {
 				if (!car.VerifyGlobalBuffTag("GlobalMaxCullOnTraceBuff")) {
 					car.AddGlobalBuffTag("GlobalMaxCullOnTraceBuff");
-					car.GetMoneyRatio = 1.1f;
+					car.MoneyRatio = 1.1f;
 				}
 			} else {
 				if (car.VerifyGlobalBuffTag("GlobalMaxCullOnTraceBuff")) {
 					car.RemoveGlobalBuffTag("GlobalMaxCullOnTraceBuff");
-					car.GetMoneyRatio = 1f;
+					car.MoneyRatio = 1f;
 				}
 			}
 		}
@@ -222,7 +222,7 @@ public class GlobalMaxCullOnTraceBuff : GlobalBuffComponent {
 				continue;
 			if (car.VerifyGlobalBuffTag("GlobalMaxCullOnTraceBuff")) {
 				car.RemoveGlobalBuffTag("GlobalMaxCullOnTraceBuff");
-				car.GetMoneyRatio = 1f;
+				car.MoneyRatio = 1f;
 			}
 		}
 	}

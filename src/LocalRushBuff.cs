@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class LocalRushBuff : BuffComponent
 {
-    private bool fristFun = true;
+    private bool isFirstEffect = true;
     private Car _car;
     public LocalRushBuff() : base()
     {
@@ -20,11 +20,11 @@ public class LocalRushBuff : BuffComponent
     public override void m_DoBuffEffect(float deltaTime, Car car, params object[] param)
     {
         base.m_DoBuffEffect(deltaTime, car, param);
-        if (fristFun)
+        if (isFirstEffect)
         {
             _car = car;
             _car.CarSpeed *= 2f;
-            fristFun = false;
+            isFirstEffect = false;
             Main.Instance.GamePlayer.OnCarSpeedChange.Invoke();
         }
     }

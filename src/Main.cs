@@ -169,7 +169,7 @@ public class Main : MonoBehaviour
         }
     }
 
-    public void ResetDoubelSpeed()
+    public void ResetDoubleSpeed()
     {
         currentDoubleSpeedTime = 0;
         isFirstDoubleSpeed = false;
@@ -308,9 +308,9 @@ public class Main : MonoBehaviour
         {
         };
 
-        GamePlayer.OnDestoryCar += (int level, uint price) =>
+        GamePlayer.OnDestroyCar += (int level, uint price) =>
         {
-            PlayDestoryEffect ();
+            PlayDestroyEffect ();
 
             DelayActionManager.Instance.AddDelayAction (new DelayBySeconds (1f, () => {
                 AudioBridge.Play(AudioAssetInfo.GetLoadPathFromIndex(2));
@@ -391,17 +391,17 @@ public class Main : MonoBehaviour
 		}
 		else
 		{
-            long _earning = GamePlayer.GetOfflineEarning();
+            long earning = GamePlayer.GetOfflineEarning();
             if (GamePlayer.IsOfflineEarningShow()) {
-                _openCollectNotifyView(_earning);
+                _openCollectNotifyView(earning);
             }
             GiftManager.CreateInstance(gameObject);
         }
 
-        List<Car> tempList = GamePlayer.GetRacingCars();
-        for (int i=0;i<tempList.Count;i++)
+        List<Car> racingCars = GamePlayer.GetRacingCars();
+        for (int i=0;i<racingCars.Count;i++)
         {
-            CarGroup.AddRacingCar(tempList[i]);
+            CarGroup.AddRacingCar(racingCars[i]);
         }
 
         AudioManager.Instance.MuteAC = !GamePlayer.IsSoundOn;
@@ -434,7 +434,7 @@ public class Main : MonoBehaviour
 
 	public void PlayEffect(string path , Action<GameObject> callback)
 	{
-		ResourcesLoadBridge.LoadPrefab (path, (GameObject prefab , object[] parmas) => {
+		ResourcesLoadBridge.LoadPrefab (path, (GameObject prefab , object[] objs) => {
 			if(prefab)
 			{
 				prefab.transform.SetParent(EffectLayer, false);
@@ -444,7 +444,7 @@ public class Main : MonoBehaviour
 		});
 	}
 
-	public void PlayDestoryEffect()
+	public void PlayDestroyEffect()
 	{
 		DelayActionManager.Instance.AddDelayAction (new DelayBySeconds(0.6f, () => {
 			PlayEffect("Effect/PSmoke/ParticleSmoke", (prefab) => {
@@ -544,10 +544,10 @@ public class Main : MonoBehaviour
         else
         {
             Debug.LogWarning("* 游戏恢复!");
-            long tempMoney = GamePlayer.EarningWhenPaused(Time.realtimeSinceStartup - lastRealTime);
+            long earning = GamePlayer.EarningWhenPaused(Time.realtimeSinceStartup - lastRealTime);
 
             if (GamePlayer.IsPauseEarningShow(Time.realtimeSinceStartup - lastRealTime)) {
-                _openCollectNotifyView(tempMoney);
+                _openCollectNotifyView(earning);
             }
             GamePlayer.RefreshGlobalBuff(Time.realtimeSinceStartup - lastRealTime);
         }

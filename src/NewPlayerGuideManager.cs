@@ -52,7 +52,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
     public System.Action OnGuideMgrDestroy;
 
     private NewGuideView _view;
-    private bool _isCreat = false;
+    private bool _isCreated = false;
 
     private GameObject _novHandCache;
 
@@ -160,7 +160,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
                         _view.FocusRect0.sizeDelta = new Vector2(288f, 128f);
                         _view.FocusRect1.anchoredPosition = new Vector2(-99f, -557f);
                         _view.FocusRect1.sizeDelta = new Vector2(288f, 128f);
-                        _isCreat = true;
+                        _isCreated = true;
                     }
                 });
             }
@@ -168,12 +168,12 @@ public class NewPlayerGuideManager : MonoBehaviour {
     }
 
     private void FirstStepCheck() {
-        if (_isCreat) {
+        if (_isCreated) {
             if (Main.Instance.GamePlayer.StandByCarNum == 2) {
                 Destroy(_novHandCache);
                 _novHandCache = null;
                 NewPlayerStep = 2;
-                _isCreat = false;
+                _isCreated = false;
                 QueueActionManager.Next();
                 DelayActionManager.Instance.AddDelayAction(new DelayToNextFrame(() => {
                     SecondStep();
@@ -197,7 +197,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
                         _view.FocusRect0.sizeDelta = new Vector2(581f, 159f);
                         _view.FocusRect1.anchoredPosition = new Vector2(5f, 448f);
                         _view.FocusRect1.sizeDelta = new Vector2(581f, 159f);
-                        _isCreat = true;
+                        _isCreated = true;
                     }
                 });
             }
@@ -205,7 +205,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
     }
 
     private void SecondStepCheck() {
-        if (_isCreat) {
+        if (_isCreated) {
             if (Main.Instance.GamePlayer.MaxCarLevel == 2) {
                 if (Main.Instance.GamePlayer.CarMgr.AllCars[0] == null) {
                     DelayActionManager.Instance.AddDelayAction(new DelayToNextFrame(() => {
@@ -219,7 +219,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
                 Destroy(_novHandCache);
                 _novHandCache = null;
                 NewPlayerStep = 3;
-                _isCreat = false;
+                _isCreated = false;
                 QueueActionManager.Next();
                 DelayActionManager.Instance.AddDelayAction(new DelayBySeconds(1f, () => {
                     ThirdStep();
@@ -243,7 +243,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
                         _view.FocusRect0.sizeDelta = new Vector2(240f, 162f);
                         _view.FocusRect1.anchoredPosition = new Vector2(-466f, -133f);
                         _view.FocusRect1.sizeDelta = new Vector2(361f, 861f);
-                        _isCreat = true;
+                        _isCreated = true;
                     }
                 });
             }
@@ -251,12 +251,12 @@ public class NewPlayerGuideManager : MonoBehaviour {
     }
 
     private void ThirdStepCheck() {
-        if (_isCreat) {
+        if (_isCreated) {
             if (Main.Instance.GamePlayer.CarMgr.RacingCars.Count == 1) {
                 Destroy(_novHandCache);
                 _novHandCache = null;
                 NewPlayerStep = 4;
-                _isCreat = false;
+                _isCreated = false;
                 QueueActionManager.Next();
                 DelayActionManager.Instance.AddDelayAction(new DelayToNextFrame(() => {
                     FourthStep();
@@ -287,7 +287,7 @@ public class NewPlayerGuideManager : MonoBehaviour {
                             _view.FocusRect0.sizeDelta = new Vector2(240f, 162f);
                             _view.FocusRect1.anchoredPosition = new Vector2(-145f, 435f);
                             _view.FocusRect1.sizeDelta = new Vector2(240f, 162f);
-                            _isCreat = true;
+                            _isCreated = true;
                         }
                     });
                 }
@@ -296,12 +296,12 @@ public class NewPlayerGuideManager : MonoBehaviour {
     }
 
     private void FourthStepCheck() {
-        if (_isCreat) {
+        if (_isCreated) {
             if (Main.Instance.GamePlayer.CarMgr.AllCars[0].CarState == eCarState.Standby) {
                 Destroy(_novHandCache);
                 _novHandCache = null;
                 NewPlayerStep = -1;
-                _isCreat = false;
+                _isCreated = false;
                 QueueActionManager.Next();
                 Debug.Log("引导结束");
                 Dispose();

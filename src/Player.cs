@@ -23,7 +23,7 @@ public class Player : MonoBehaviour
     public Action<LevelUpData> OnPlayerLevelUp;
     public Action<Car, Car> OnSwitchCar;
     public Action<Car, int> OnMoveCar;
-    public Action<int, uint> OnDestoryCar;
+    public Action<int, uint> OnDestroyCar;
     public Action<int> OnMaxCarLevelUp;
     private LevelUpData levelUpData;
 
@@ -281,7 +281,7 @@ public class Player : MonoBehaviour
     {
         return CarMgr.RacingCars;
     }
-    public List<Car> GerPackingCars()
+    public List<Car> GetStandByCars()
     {
         return CarMgr.StandByCars;
     }
@@ -477,11 +477,11 @@ public class Player : MonoBehaviour
             int max = 8 - oldlevel / 5;
             int newmax = oldlevel + max;
             int newmin = oldlevel - Mathf.Abs(6 - max);
-            int newlel = UnityEngine.Random.Range(newmin, newmax);
-            newlel = Mathf.Min(newlel, MaxCarLevel + 1);
-            newlel = Mathf.Max(newlel, 1);
-            newlel = Mathf.Min(newlel, LastCarLevel);
-            return newlel;
+            int newLevel = UnityEngine.Random.Range(newmin, newmax);
+            newLevel = Mathf.Min(newLevel, MaxCarLevel + 1);
+            newLevel = Mathf.Max(newLevel, 1);
+            newLevel = Mathf.Min(newLevel, LastCarLevel);
+            return newLevel;
         }
         else
         {
@@ -559,14 +559,14 @@ public class Player : MonoBehaviour
         return true;
     }
 
-    public bool DestoryCar(Car car)
+    public bool DestroyCar(Car car)
     {
         int index = car.SlotIndex;
         Money += car.Price;
         CarMgr.RemoveCar(car);
-        if (OnDestoryCar != null)
+        if (OnDestroyCar != null)
         {
-            OnDestoryCar(index, car.Price);
+            OnDestroyCar(index, car.Price);
         }
         return true;
     }
@@ -674,7 +674,7 @@ public class Player : MonoBehaviour
 
     private string _savePath;
     private PlayerSaveData _currentSaveData;
-    private TotalSaveData _tatalSaveData;
+    private TotalSaveData _totalSaveData;
 
 
     private TotalSaveData LoadFromFile()
@@ -714,11 +714,11 @@ public class Player : MonoBehaviour
             playerSaveData.lastQuitTime = DateTimeToUnixTimestamp(DateTime.UtcNow);
             totalSaveData.AddPlayerSaveData(playerSaveData);
         }
-        _tatalSaveData = totalSaveData;
-        m_isMusicOn = _tatalSaveData.isMusicOn;
-        m_isSoundOn = _tatalSaveData.isSoundOn;
-        m_languageTag = _tatalSaveData.languageTag;
-        m_sceneId = _tatalSaveData.currentSceneId;
+        _totalSaveData = totalSaveData;
+        m_isMusicOn = _totalSaveData.isMusicOn;
+        m_isSoundOn = _totalSaveData.isSoundOn;
+        m_languageTag = _totalSaveData.languageTag;
+        m_sceneId = _totalSaveData.currentSceneId;
         _currentSaveData = totalSaveData.PlayerSaveDatas[m_sceneId];
 
         _experience = _currentSaveData.experience;
@@ -753,10 +753,10 @@ public class Player : MonoBehaviour
 
     public void SavePlayerData()
     {
-        _tatalSaveData.isMusicOn = m_isMusicOn;
-        _tatalSaveData.isSoundOn = m_isSoundOn;
-        _tatalSaveData.languageTag = m_languageTag;
-        _tatalSaveData.currentSceneId = m_sceneId;
+        _totalSaveData.isMusicOn = m_isMusicOn;
+        _totalSaveData.isSoundOn = m_isSoundOn;
+        _totalSaveData.languageTag = m_languageTag;
+        _totalSaveData.currentSceneId = m_sceneId;
         _currentSaveData.newGuideStep = NewPlayerGuideManager.HasInstance ? (NewPlayerGuideManager.Instance.NewPlayerStep > 4 ? -1 : NewPlayerGuideManager.Instance.NewPlayerStep) : -1;
         _currentSaveData.money = _playerMoney;
         _currentSaveData.experience = _experience;
@@ -775,7 +775,7 @@ public class Player : MonoBehaviour
         }
         _currentSaveData.carBuyCount = CarBuyCount;
         _currentSaveData.globalBuffs = CarMgr.GetGlobalBuffSaveData();
-        string json = JsonUtility.ToJson(_tatalSaveData, true);
+        string json = JsonUtility.ToJson(_totalSaveData, true);
         Debug.LogWarning("SaveData > ");
 
 

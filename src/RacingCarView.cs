@@ -46,7 +46,7 @@ public class RacingCarView : MonoBehaviour, IPointerClickHandler
     }
     public static void CreateCarView(Car car, System.Action<RacingCarView> finishCallback = null)
     {
-        ResourcesLoadBridge.LoadPrefab("Objects/cars/car", (obj, parmas) =>
+        ResourcesLoadBridge.LoadPrefab("Objects/cars/car", (obj, objs) =>
         {
 
             RacingCarView carView = obj.GetComponent<RacingCarView>();
@@ -127,7 +127,7 @@ public class RacingCarView : MonoBehaviour, IPointerClickHandler
         SpeedTail.gameObject.SetActive(true);
         isShowTail = true;
     }
-    public void HidenSpeedTail()
+    public void HideSpeedTail()
     {
         if (!isShowTail)
         {

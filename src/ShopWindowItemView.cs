@@ -112,20 +112,20 @@ public class ShopWindowItemView : MonoBehaviour {
 	    else {
 		    if (SDKManager.HasInstance) {
 			    SDKManager.Instance.RequestAd(SDKManager.AdPlaceEnum.FreeBuy, () => {
-				    _createGoldden();
+				    _createGolden();
 			    }, () => {
 				    Debug.LogWarning("** 广告获取失败");
 			    });
 		    }
 		    else {
-			    _createGoldden();
+			    _createGolden();
 		    }
 	    }
     }
 
-    private void _createGoldden(){
-        int temp = Main.Instance.GamePlayer.CarMgr.findPlace();
-        if(temp > -1){
+    private void _createGolden(){
+        int placeId = Main.Instance.GamePlayer.CarMgr.findPlace();
+        if(placeId > -1){
 			GiftManager.Instance.CreateGiftByLevel(this._info.id, true);
 			this._freeButton.gameObject.SetActive(false);
 			Main.Instance.ResetFreeBuy();

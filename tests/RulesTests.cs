@@ -18,9 +18,9 @@ namespace Tests
                 Survive = survive;
             }
 
-            public override void SimulateOnBuff() { _car.GetMoneyRatio *= 2; }
+            public override void SimulateOnBuff() { _car.MoneyRatio *= 2; }
 
-            public override void SimulateFinishBuff() { _car.GetMoneyRatio /= 2; }
+            public override void SimulateFinishBuff() { _car.MoneyRatio /= 2; }
         }
 
         /// <summary>One racing car earning 10 a second.</summary>
@@ -43,7 +43,7 @@ namespace Tests
             Assert.Equal(0f, mgr.GenerateMoneyWhenPaused(0));
             Assert.Equal(1000f, mgr.GenerateMoneyWhenPaused(100));
             Assert.Equal(36000f, mgr.GenerateMoneyWhenPaused(5000));
-            Assert.Equal(1f, car.GetMoneyRatio);
+            Assert.Equal(1f, car.MoneyRatio);
         }
 
         [Fact]
@@ -54,7 +54,7 @@ namespace Tests
 
             // 30 s doubled, then 70 s plain.
             Assert.Equal(10f * (30 * 2 + 70), mgr.GenerateMoneyWhenPaused(100));
-            Assert.Equal(1f, car.GetMoneyRatio);
+            Assert.Equal(1f, car.MoneyRatio);
         }
 
         [Fact]

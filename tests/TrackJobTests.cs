@@ -64,13 +64,13 @@ namespace Tests
                 string screen = game.Run(Enumerable.Range(0, 10).Select(Race).Append("wait 1").Append("show").ToArray());
                 Assert.Contains("Text \"+10%\"", screen);
                 Assert.Contains("buff2", screen);
-                Assert.Equal(1.1f, (float)Car(game, 1).GetMoneyRatio, 4);
-                Assert.Equal(1f, (float)Car(game, 10).GetMoneyRatio, 4);
+                Assert.Equal(1.1f, (float)Car(game, 1).MoneyRatio, 4);
+                Assert.Equal(1f, (float)Car(game, 10).MoneyRatio, 4);
                 screen = game.Run("tap " + Slot(0), "wait 1", "show");
                 Assert.Contains("Text \"9/10\"", screen);
                 Assert.DoesNotContain("buff2", screen);
-                Assert.Equal(1f, (float)Car(game, 0).GetMoneyRatio, 4);
-                Assert.Equal(1f, (float)Car(game, 1).GetMoneyRatio, 4);
+                Assert.Equal(1f, (float)Car(game, 0).MoneyRatio, 4);
+                Assert.Equal(1f, (float)Car(game, 1).MoneyRatio, 4);
                 Assert.Null(game.Player.CarMgr.GetGlobalBuff("GlobalMaxCullOnTraceBuff"));
                 Assert.Equal(0, (int)game.Host.ErrorCount);
             }
