@@ -1,4 +1,4 @@
-// The grid, shop and track jobs (issue 4, jobs 1 to 6), each played through the host as a player would.
+// The grid, shop and track jobs, each played through the host as a player would.
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
