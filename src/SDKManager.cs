@@ -112,20 +112,20 @@ public class SDKManager : MonoBehaviour {
 
 	#region
 	private HashSet<string> m_hsList = new HashSet<string>();
-	private Dictionary<string, Action> m_succesList = new Dictionary<string, Action>();
+	private Dictionary<string, Action> m_successList = new Dictionary<string, Action>();
 	private Dictionary<string, Action> m_failList = new Dictionary<string, Action>();
 
 	protected void _addActionToCache(string hash, Action onSuccess = null, Action onFail = null) {
 		if (!m_hsList.Contains(hash)) {
 			m_hsList.Add(hash);
-			m_succesList.Add(hash, onSuccess);
+			m_successList.Add(hash, onSuccess);
 			m_failList.Add(hash, onFail);
 		}
 	}
 
-	protected void _removeActionFormCache(string hash) {
+	protected void _removeActionFromCache(string hash) {
 		m_hsList.Remove(hash);
-		m_succesList.Remove(hash);
+		m_successList.Remove(hash);
 		m_failList.Remove(hash);
 	}
 
@@ -160,9 +160,9 @@ public class SDKManager : MonoBehaviour {
 		Debug.LogWarning("* SDK.onMsgFromSDK : key = " + key + ", cmd = " + cmd );
 		if (m_hsList.Contains(key))  {
 
-			Action onSuccess = m_succesList[key];
+			Action onSuccess = m_successList[key];
 			Action onFail = m_failList[key];
-			_removeActionFormCache(key);
+			_removeActionFromCache(key);
 			switch (cmd.ToLower()){
 				case "true":
 				case "1":
