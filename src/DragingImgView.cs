@@ -62,27 +62,23 @@ public class DragingImgView : MonoBehaviour
                 // the object can be laid out as UI.
                 rect = gameObject.AddComponent<RectTransform>();
             }
-            {
-                rect.pivot = new Vector2(0.5f, 0.5f);
-                // Anchors sit at the parent's bottom-left corner with a default size of 263 by
-                // 217; the Rect overload of ShowDragingImage resizes it.
-                rect.anchorMin = Vector2.zero;
-                rect.anchorMax = Vector2.zero;
-                rect.anchoredPosition = Vector2.zero;
-                rect.sizeDelta = new Vector2(263, 217);
-            }
+            rect.pivot = new Vector2(0.5f, 0.5f);
+            // Anchors sit at the parent's bottom-left corner with a default size of 263 by
+            // 217; the Rect overload of ShowDragingImage resizes it.
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.zero;
+            rect.anchoredPosition = Vector2.zero;
+            rect.sizeDelta = new Vector2(263, 217);
             m_image = rect.GetComponent<Image>();
             if (!m_image)
             {
                 m_image = rect.gameObject.AddComponent<Image>();
             }
-            {
-                // raycastTarget is off so the image under the finger does not block pointer enter
-                // events on the cells, track and trash beneath it.
-                m_image.raycastTarget = false;
-                m_image.preserveAspect = true;
-                m_image.enabled = false;
-            }
+            // raycastTarget is off so the image under the finger does not block pointer enter
+            // events on the cells, track and trash beneath it.
+            m_image.raycastTarget = false;
+            m_image.preserveAspect = true;
+            m_image.enabled = false;
         }
         if (!m_text)
         {
@@ -107,9 +103,7 @@ public class DragingImgView : MonoBehaviour
 
     public void ShowDragingImage(Sprite sp, int level, Rect rect)
     {
-        {
-            m_image.rectTransform.sizeDelta = new Vector2(rect.width, rect.height);
-        }
+        m_image.rectTransform.sizeDelta = new Vector2(rect.width, rect.height);
         m_image.enabled = true;
         m_image.sprite = sp;
         m_text.enabled = level >= 0;
